@@ -1,0 +1,231 @@
+using System;
+using QuaneniaSoftware.Text;
+using QuaneniaSoftware.Text.Implementation;
+using QuaneniaSoftware.Text.Languages.Xml;
+using QuaneniaSoftware.Text.Lexing;
+using QuaneniaSoftware.Text.Parsing;
+using QuaneniaSoftware.Text.Utility;
+using QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor;
+
+namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
+{
+	/// <summary>
+	/// Provides indent logic for XML based on language semantics.
+	/// </summary>
+	public class XmlIndentProvider :
+		IIndentProvider, IEditorDocumentTextChangeEventSink
+	{
+// methods
+void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor editor, EditorSnapshotChangedEventArgs e)
+{
+	this.OnDocumentTextChanged(editor, e);
+}
+
+	void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanging(SyntaxEditor editor, EditorSnapshotChangingEventArgs e)
+{
+	this.OnDocumentTextChanging(editor, e);
+}
+
+	private static bool addSelfClosingMemberTags(ITextSnapshotReader reader)
+{
+	if (reader == null)
+	{
+		throw new ArgumentNullException("reader");
+	}
+	int index1 = reader.SnapshotLine.Index;
+	// Moving forward from the Enter position, only 12003 tokens may come before a 12016 token on
+	// the same line; anything else, or leaving the line, returns false.
+	while (!reader.IsAtSnapshotEnd)
+	{
+		IToken token1 = reader.Token;
+		if (token1 == null)
+		{
+			return false;
+		}
+		else if (token1.StartPosition.Line != index1)
+		{
+			return false;
+		}
+		else if (token1.Id == 12016)
+		{
+			break;
+		}
+		else if (token1.Id == 12003)
+		{
+			reader.GoToNextToken();
+			continue;
+		}
+		return false;
+	}
+	// Steps back from the 12016 token and scans leftward across 12003 tokens; true only when a
+	// 12008 token on the same line comes first.
+	reader.GoToPreviousToken();
+	while (!reader.IsAtSnapshotStart)
+	{
+		IToken token2 = reader.Token;
+		if (token2 == null)
+		{
+			return false;
+		}
+		else if (token2.StartPosition.Line != index1)
+		{
+			return false;
+		}
+		else if (token2.Id == 12008)
+		{
+			return true;
+		}
+		else if (token2.Id == 12003)
+		{
+			reader.GoToPreviousToken();
+			continue;
+		}
+		return false;
+	}
+	return false;
+}
+	/// <summary>
+/// Occurs after the document has been changed.
+/// </summary>
+/// <param name="editor">The <see cref="T:QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor" /> that fired the event.</param>
+/// <param name="e">A <see cref="T:QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangedEventArgs" /> that contains the event data.</param>
+protected virtual void OnDocumentTextChanged(SyntaxEditor editor, EditorSnapshotChangedEventArgs e)
+{
+	if ((editor == null) || editor.Document.IsReadOnly || (e == null) || (e.TextChange == null))
+	{
+		return;
+	}
+	// Only Enter typed in the active view is acted on; undo and redo are skipped so replaying the
+	// change does not insert a second line break.
+	if ((e.TextChange.Source != editor.ActiveView) || (e.TextChange.Type != TextChangeTypes.Enter))
+	{
+		return;
+	}
+	if (e.TextChange.IsUndo || e.TextChange.IsRedo)
+	{
+		return;
+	}
+	// The Enter change is read from the old snapshot at its first operation's start, so tokens
+	// reflect the line as it was before the break.
+	ITextChangeRangedOperation btu747 = (ITextChangeRangedOperation)e.TextChange.Operations[0];
+	ITextSnapshotReader reader1 = e.OldSnapshot.GetReader(btu747.StartOffset);
+	if (!addSelfClosingMemberTags(reader1))
+	{
+		return;
+	}
+	TextPosition position1 = btu747.StartPosition;
+	// The closing tag is pushed onto a new line carrying the original line's indent, and the caret
+	// stays on the new inner line.
+	int amount1 = e.OldSnapshot.Lines[position1.Line].IndentAmount;
+	string text1 = StringHelper.GetIndentText(editor.Document.AutoConvertTabsToSpaces, editor.Document.TabSize, amount1);
+	editor.ActiveView.InsertSurroundingText(string.Empty, "\r\n" + text1);
+}
+
+	/// <summary>
+/// Occurs before the document is changed.
+/// </summary>
+/// <param name="editor">The <see cref="T:QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor" /> that fired the event.</param>
+/// <param name="e">A <see cref="T:QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangingEventArgs" /> that contains the event data.</param>
+protected virtual void OnDocumentTextChanging(SyntaxEditor editor, EditorSnapshotChangingEventArgs e)
+{
+}
+public XmlIndentProvider()
+{
+	Bootstrap.Initialize();
+}
+	/// <summary>
+/// Gets the document indentation mode.
+/// </summary>
+/// <value>The document indentation mode.</value>
+public IndentMode Mode
+{
+	get
+	{
+		return IndentMode.Smart;
+	}
+}
+
+	/// <summary>
+	/// Gets the indentation amount for the specified location.
+	/// </summary>
+	/// <param name="snapshotOffset">A <see cref="T:QuaneniaSoftware.Text.TextSnapshotOffset" /> to determine the indentation for.</param>
+	/// <param name="defaultAmount">The default indent amount to use if one can't be determined.</param>
+	/// <returns>The amount to indent the code for the specified location.</returns>
+	public int GetIndentAmount(TextSnapshotOffset snapshotOffset, int defaultAmount)
+{
+	if (snapshotOffset.IsDeleted)
+	{
+		return defaultAmount;
+	}
+	else
+	{
+		ICodeDocument document1 = snapshotOffset.Snapshot.Document as ICodeDocument;
+		if (document1 == null)
+		{
+			return defaultAmount;
+		}
+		else
+		{
+			ITextSnapshotReader reader1 = snapshotOffset.Snapshot.GetReader(snapshotOffset.Offset);
+			if (reader1 == null)
+			{
+				return defaultAmount;
+			}
+			else
+			{
+				// Starts at the current token's start so the token under the offset is not counted
+				// among the earlier tokens.
+				if (!reader1.IsAtTokenStart)
+				{
+					reader1.GoToCurrentTokenStart();
+				}
+				int? nullable1 = null;
+				int num1 = 0;
+				while (reader1.GoToPreviousToken())
+				{
+					IToken token1 = reader1.Token;
+					if (token1 == null)
+					{
+						continue;
+					}
+					switch (token1.Id)
+					{
+						// The first 12007 or 12016 token found going back fixes the base line; for
+						// example, a base line indented 4 with a one-character 12008 seen and tab
+						// size 4 gives 8.
+						case 12007:
+						case 12016:
+						{
+							nullable1 = reader1.SnapshotLine.Index;
+							break;
+						}
+						case 12008:
+						{
+							// Only a one-character 12008 token adds one tab size to the indent; a
+							// longer one sets the extra to 0. Because the scan runs backwards, the
+							// token nearest the offset sets the value unless a later-seen 12008
+							// token replaces it.
+							num1 = token1.Length == 1 ? document1.TabSize : 0;
+							break;
+						}
+					}
+					if (nullable1 != null)
+					{
+						break;
+					}
+				}
+				// With no such token before the offset, the caller's default is kept.
+				if (nullable1 == null)
+				{
+					return defaultAmount;
+				}
+				else
+				{
+					return reader1.Snapshot.Lines[nullable1.Value].IndentAmount + num1;
+				}
+			}
+		}
+	}
+}
+	}
+}

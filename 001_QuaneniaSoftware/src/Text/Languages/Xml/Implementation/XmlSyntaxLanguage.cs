@@ -1,0 +1,159 @@
+namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
+    #region Imports
+    using System.Diagnostics.CodeAnalysis;
+    #endregion
+
+    /// <summary>
+    /// Represents a syntax language for XML.
+    /// </summary>
+    [SuppressMessage("Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable")]
+    public class XmlSyntaxLanguage : QuaneniaSoftware.Text.Implementation.SyntaxLanguage, QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorDocumentTextChangeEventSink {
+
+        // Fields
+        private static QuaneniaSoftware.Products.AssemblyLicenseType mX;
+
+        /// <summary>
+        /// Occurs when a listener has been notified that the document text is changed.
+        /// </summary>
+        /// <param name="editor"><see cref="QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor"/> which triggered the call.</param>
+        /// <param name="e"><see cref="QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangedEventArgs"/> that contains the event data.</param>
+        void QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor editor, QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangedEventArgs e) {
+            OnDocumentTextChanged(editor, e);
+        }
+
+        /// <summary>
+        /// Occurs when a listener has been notified that the document text is changing.
+        /// </summary>
+        /// <param name="editor"><see cref="QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor"/> which triggered the call.</param>
+        /// <param name="e"><see cref="QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangingEventArgs"/> that contains the event data.</param>
+        void QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanging(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor editor, QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangingEventArgs e) {
+            OnDocumentTextChanging(editor, e);
+        }
+
+        /// <summary>
+        /// Creates an <see cref="T:QuaneniaSoftware.Text.Languages.Xml.IXmlContext" /> instance for the specified <see cref="T:QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorView" /> at the specified offset.
+        /// </summary>
+        /// <param name="view">The <see cref="T:QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.ITextView" /> for which to retrieve the context.</param>
+        /// <param name="offset">The zero-based character position in the document at which the context will be obtained.</param>
+        /// <returns>An <see cref="T:QuaneniaSoftware.Text.Languages.Xml.IXmlContext" /> instance.</returns>
+        internal static QuaneniaSoftware.Text.Languages.Xml.IXmlContext CreateContextAt(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorView view, int offset) {
+            return new XmlContextFactory().CreateContext(new QuaneniaSoftware.Text.TextSnapshotOffset(((QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.ITextView)view).CurrentSnapshot, offset));
+        }
+
+        /// <summary>
+        /// Opens a completion session for the view unless one is already open, so repeated triggers
+        /// while typing never stack a second completion list.
+        /// </summary>
+        internal static void RequestCompletion(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorView view) {
+            if (((QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.ITextView)view).SyntaxEditor.IntelliPrompt.Sessions.Contains(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.IntelliPromptSessionTypes.Completion))
+                return;
+            
+            view.IntelliPrompt.RequestCompletionSession();
+        }
+
+        [SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
+        protected virtual void OnDocumentTextChanged(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor editor, QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangedEventArgs e) {
+            // Any missing argument or text change ends the handler quietly, because a text-changed
+            // notification may arrive without change data.
+            if ((editor == null) || (e == null) || (e.TextChange == null))
+                return;
+            // Only edits made through the active view are handled, so changes from other views or
+            // programmatic sources never open a popup here.
+            if ((object)e.TextChange.Source != (object)editor.ActiveView)
+                return;
+
+            string typedText = e.TypedText;
+            // A null typed text means the change did not come from typing, and none of the
+            // triggers below apply to it.
+            if (typedText == null)
+                return;
+
+            // This trigger fires only when the caret token is in lexical state 2, so the same
+            // character typed elsewhere does nothing.
+            if (typedText == QuaneniaSoftware.Internal.StringLookup.SrK(1228)) {
+                QuaneniaSoftware.Text.Lexing.IToken token = editor.ActiveView.GetReader().Token;
+                if ((token != null) && (token.LexicalStateId == 2))
+                    RequestCompletion(editor.ActiveView);
+                return;
+            }
+
+            // This trigger accepts lexical states 1 and 2, unlike the one above, which accepts
+            // only state 2.
+            if (typedText == QuaneniaSoftware.Internal.StringLookup.SrK(772)) {
+                QuaneniaSoftware.Text.Lexing.IToken token = editor.ActiveView.GetReader().Token;
+                if ((token != null) && ((token.LexicalStateId == 1) || (token.LexicalStateId == 2)))
+                    RequestCompletion(editor.ActiveView);
+                return;
+            }
+
+            // Either of these two typed strings hands off to the end tag auto-completer, if the
+            // language has one, and no completion list is requested.
+            if ((typedText == QuaneniaSoftware.Internal.StringLookup.SrK(606)) || (typedText == QuaneniaSoftware.Internal.StringLookup.SrK(612))) {
+                QuaneniaSoftware.Text.Languages.Xml.IXmlEndTagAutoCompleter endTagCompleter = QuaneniaSoftware.Text.Languages.Xml.XmlSyntaxLanguageExtensions.GetXmlEndTagAutoCompleter(this);
+                if (endTagCompleter != null)
+                    endTagCompleter.AutoComplete(editor.ActiveView);
+                return;
+            }
+
+            // The reader starts at the caret, so PeekCharacter returns the character just after
+            // the typed text.
+            QuaneniaSoftware.Text.ITextSnapshotReader reader = editor.ActiveView.GetReader();
+            char chr = reader.PeekCharacter();
+            // When the caret sits before a quote inside a token with id 12014, completion opens
+            // only if the character just before the caret is the same quote. That is an empty pair
+            // of matching quotes, such as an attribute value just opened.
+            if ((chr == '"') || (chr == '\'')) {
+                QuaneniaSoftware.Text.Lexing.IToken token = reader.Token;
+                if ((token != null) && (token.Id == 12014)) {
+                    // This moves back one character so the next reverse peek looks at the
+                    // character before the caret's own position.
+                    reader.ReadCharacterReverse();
+                    if (reader.PeekCharacterReverse() == chr)
+                        RequestCompletion(editor.ActiveView);
+                }
+                return;
+            }
+
+            // From here on, only a single typed letter can start completion, and pasted text or
+            // multi-character input is ignored.
+            if ((typedText.Length != 1) || !char.IsLetter(typedText[0]))
+                return;
+            // The letter must be followed by '>' or whitespace, so typing in the middle of an
+            // existing word never opens a list.
+            if ((chr != '>') && !char.IsWhiteSpace(chr))
+                return;
+
+            QuaneniaSoftware.Text.Lexing.IToken currentToken = reader.Token;
+            // The caret token must have id 12006 or 12008. This moves the reader back one token to
+            // check what precedes it.
+            if ((currentToken == null) || ((currentToken.Id != 12006) && (currentToken.Id != 12008)))
+                return;
+
+            QuaneniaSoftware.Text.Lexing.IToken previousToken = reader.ReadTokenReverse();
+            // The preceding token must be a one-character token with id 12010.
+            if ((previousToken == null) || (previousToken.Id != 12010) || (previousToken.Length != 1))
+                return;
+
+            // This only peeks, so the reader stays just after the id 12010 token for the forward
+            // reads below.
+            previousToken = reader.PeekTokenReverse();
+            if ((previousToken == null) || (previousToken.Id != 12006))
+                return;
+
+            // The reader moves forward past the current token and, when whitespace follows the
+            // caret, past the next token as well. That leaves the next peek on the token after the
+            // gap.
+            reader.ReadToken();
+            if (char.IsWhiteSpace(chr))
+                reader.ReadToken();
+
+            QuaneniaSoftware.Text.Lexing.IToken nextToken = reader.PeekToken();
+            // Completion is requested only when the token that follows has id 12008 or 12010.
+            if ((nextToken != null) && ((nextToken.Id == 12008) || (nextToken.Id == 12010)))
+                RequestCompletion(editor.ActiveView);
+        }
+
+        protected virtual void OnDocumentTextChanging(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor editor, QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.EditorSnapshotChangingEventArgs e) {
+        }
+    }
+}

@@ -1,0 +1,466 @@
+namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
+	using System;
+	using System.Diagnostics.CodeAnalysis;
+	using System.Linq;
+	using QuaneniaSoftware.Internal;
+	using QuaneniaSoftware.Products.Text.Addons.Xml;
+	using QuaneniaSoftware.Text.Lexing;
+	using QuaneniaSoftware.Text.Languages.Xml;
+	using QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation;
+	using QuaneniaSoftware.Text.Parsing;
+	using QuaneniaSoftware.Text.Parsing.Implementation;
+	using QuaneniaSoftware.Text.Parsing.LLParser;
+	using QuaneniaSoftware.Text.Parsing.LLParser.Implementation;
+	using LLParserSR = QuaneniaSoftware.Products.Text.LLParser.SR;
+	using LLParserSRName = QuaneniaSoftware.Products.Text.LLParser.SRName;
+
+	/// <summary>
+	/// Represents the grammar for XML.
+	/// </summary>
+	public class XmlGrammar : QuaneniaSoftware.Text.Parsing.LLParser.Implementation.Grammar {
+	
+		/// <summary>
+		/// The parser resource that formats an error message for an expected item.
+		/// </summary>
+		private const LLParserSRName ExpectedItemErrorName = (LLParserSRName)33;
+	
+		#region ErrorRecoveryState_6
+		/// <summary>
+		/// Performs the 'ErrorRecoveryState_6' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
+		private IParserErrorResult ErrorRecoveryState_6(IParserState state) {
+			// Recovery skips to the next token that can begin markup, so a single bad stretch does
+			// not lose the rest of the document.
+			state.TokenReader.AdvanceTo(new Int32[] {
+				(Int32)(XmlTokenId.StartTagStart),
+				(Int32)(XmlTokenId.EndTagStart),
+				(Int32)(XmlTokenId.DeclarationStart),
+				(Int32)(XmlTokenId.CommentStart),
+				(Int32)(XmlTokenId.DocumentTypeStart),
+				(Int32)(XmlTokenId.ProcessingInstructionStart),
+				(Int32)(XmlTokenId.CDataStart)
+			}
+			);
+			return ParserErrorResults.Continue;
+		}
+		#endregion // ErrorRecoveryState_6
+	
+		#region ErrorRecoveryState_7
+		/// <summary>
+		/// Performs the 'ErrorRecoveryState_7' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
+		private IParserErrorResult ErrorRecoveryState_7(IParserState state) {
+			state.TokenReader.AdvanceTo(new Int32[] {
+				(Int32)(XmlTokenId.CommentStart),
+				(Int32)(XmlTokenId.ProcessingInstructionStart),
+				(Int32)(XmlTokenId.CDataStart),
+				(Int32)(XmlTokenId.Text)
+			}
+			);
+			return ParserErrorResults.Continue;
+		}
+		#endregion // ErrorRecoveryState_7
+	
+		#region ErrorRecoveryState_8
+		/// <summary>
+		/// Performs the 'ErrorRecoveryState_8' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
+		private IParserErrorResult ErrorRecoveryState_8(IParserState state) {
+			state.TokenReader.AdvanceTo(new Int32[] {
+				(Int32)(XmlTokenId.StartTagEnd),
+				(Int32)(XmlTokenId.EmptyElementEnd)
+			}
+			);
+			return ParserErrorResults.Continue;
+		}
+		#endregion // ErrorRecoveryState_8
+	
+		#region RemoveInvalidMatchAction
+		/// <summary>
+		/// Performs the 'RemoveInvalidMatchAction' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void RemoveInvalidMatchAction(IParserState state) {
+			// With fewer than two matches there is nothing to remove; otherwise the last match is
+			// dropped unless the first match's value starts with the expected prefix.
+			if (state.AstNodeBuilder.Matches.Count < 2)
+				return;
+	
+			String value = state.AstNodeBuilder.Matches[0].Node.Value;
+			if ((value == null) || (!value.StartsWith(ResourceStrings.AyI(350), StringComparison.Ordinal)))
+				state.AstNodeBuilder.Matches.RemoveAt(state.AstNodeBuilder.Matches.Count - 1);
+		}
+		#endregion // RemoveInvalidMatchAction
+	
+		#region Guard_ESTOEE
+		/// <summary>
+		/// Performs the 'Guard_ESTOEE' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns><c>true</c> to continue processing; otherwise, <c>false</c> to cancel processing.</returns>
+		private Boolean Guard_ESTOEE(IParserState state) {
+			XmlParserContext context = state.CustomData as XmlParserContext;
+			if (context == null)
+				return false;
+			
+			if (state.TokenReader.LookAheadToken.Id == (Int32)(XmlTokenId.EndTagStart)) {
+				IToken nextToken = state.TokenReader.GetLookAheadToken(2);
+				if ((nextToken.Id == (Int32)(XmlTokenId.Name)) || (nextToken.Id == (Int32)(XmlTokenId.TagEnd))) {
+					String tagName = (nextToken.Id == (Int32)(XmlTokenId.Name) ? state.TokenReader.GetTokenText(nextToken).Trim() : null);
+					IAstNode matchingOpenNode = null;
+					// The stack enumerates from most recent to oldest, so the nearest open element
+					// with this name is found first; a nameless end tag compares null against each
+					// node's value.
+					foreach (IAstNode openNode in context.ElementStack) {
+						if (openNode.Value == tagName) {
+							matchingOpenNode = openNode;
+							break;
+						}
+					}
+					// An end tag that closes some open element is never treated as stray here; if
+					// it skips over inner elements, the error points at the name token and names
+					// the innermost open element, which is still expected.
+					if (matchingOpenNode != null) {
+						String currentOpenTagName = context.ElementStack.Peek().Value;
+						if (tagName != currentOpenTagName)
+							state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorExpectingEndTag, currentOpenTagName), nextToken.PositionRange));
+						return false;
+					}
+					// Returning true only when no open element matches marks the end tag as one
+					// with nothing to close.
+					return true;
+				}
+			}
+
+			return false;
+		}
+		#endregion // Guard_ESTOEE
+	
+		#region Guard_ISEL
+		/// <summary>
+		/// Performs the 'Guard_ISEL' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns><c>true</c> to continue processing; otherwise, <c>false</c> to cancel processing.</returns>
+		private Boolean Guard_ISEL(IParserState state) {
+			IToken token = state.TokenReader.LookAheadToken;
+			if (token.Id == (Int32)(XmlTokenId.StartTagEnd))
+				return (token.Length == 1);
+
+			return false;
+		}
+		#endregion // Guard_ISEL
+	
+		#region Guard_Recover
+		/// <summary>
+		/// Performs the 'Guard_Recover' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns><c>true</c> to continue processing; otherwise, <c>false</c> to cancel processing.</returns>
+		private Boolean Guard_Recover(IParserState state) {
+			XmlParserContext context = state.CustomData as XmlParserContext;
+			if (context == null)
+				return false;
+			
+			if (state.TokenReader.LookAheadToken.Id == (Int32)(XmlTokenId.EndTagStart)) {
+				IToken nextToken = state.TokenReader.GetLookAheadToken(2);
+				if ((nextToken.Id == (Int32)(XmlTokenId.Name)) || (nextToken.Id == (Int32)(XmlTokenId.TagEnd))) {
+					// A name matching the innermost open element means normal processing
+					// continues; a nameless end tag never matches.
+					if ((nextToken.Id == (Int32)(XmlTokenId.Name)) && (context.ElementStack.Peek().Value == state.TokenReader.GetTokenText(nextToken).Trim()))
+						return true;
+	
+					// The top open element has no end tag of its own, so it is popped and reported
+					// as unclosed; returning false lets the caller test the next enclosing element
+					// against the same end tag on a later pass.
+					IAstNode unclosedTagNode = context.ElementStack.Pop();
+					state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorTagNotClosed), new TextPositionRange(state.TokenReader.OffsetToPosition(unclosedTagNode.StartOffset.Value), state.TokenReader.OffsetToPosition(unclosedTagNode.EndOffset.Value))));
+				}
+			}
+
+			return false;
+		}
+		#endregion // Guard_Recover
+	
+		#region InitAction_XO
+		/// <summary>
+		/// Performs the 'InitAction_XO' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void InitAction_XO(IParserState state) {
+			state.CustomData = new XmlParserContext();
+		}
+		#endregion // InitAction_XO
+	
+		#region PA_XD
+		/// <summary>
+		/// Performs the 'PA_XD' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void PA_XD(IParserState state) {
+			if ((state.TokenReader.LookAheadToken != null)) {
+				IAstNodeMatch node = state.AstNodeBuilder.Matches.LastOrDefault(
+					n => (n.Label == "children")
+				);
+				if ((node != null && node.Node != null)) {
+					// The "children" node is extended up to the look-ahead token and never
+					// shortened, so its range includes trailing text before the next markup.
+					if (!node.Node.EndOffset.HasValue || (node.Node.EndOffset.Value < state.TokenReader.LookAheadToken.StartOffset))
+						node.Node.EndOffset = state.TokenReader.LookAheadToken.StartOffset;
+				}
+			}
+		}
+		#endregion // PA_XD
+	
+		#region PostAction_X4b
+		/// <summary>
+		/// Performs the 'PostAction_X4b' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void PostAction_X4b(IParserState state) {
+			XmlParserContext context = state.CustomData as XmlParserContext;
+			if (context == null)
+				return;
+			
+			// Unclosed elements and root element counts are exclusive: while anything is still
+			// open, the root checks are skipped.
+			if (context.ElementStack.Count > 0) {
+				while (context.ElementStack.Count > 0) {
+					IAstNode unclosedTagNode = context.ElementStack.Pop();
+					state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorTagNotClosed), new TextPositionRange(state.TokenReader.OffsetToPosition(unclosedTagNode.StartOffset.Value), state.TokenReader.OffsetToPosition(unclosedTagNode.EndOffset.Value))));
+				}
+			} else {
+				IAstNode rootNode = state.AstNodeBuilder.RootNode;
+				if (rootNode != null) {
+					Int32 elementCount = 0;
+					Element element = null;
+					if (rootNode.HasChildren) {
+						foreach (IAstNode node in rootNode.Children) {
+							if (node.Id == (Int32)(XmlSyntaxNodeId.Element)) {
+								element = node as Element;
+								if (element != null) {
+									elementCount++;
+									// Counting stops at two, so exactly two means "more than one";
+									// element then refers to the second root element, and the
+									// error range starts one character past its start offset and
+									// runs the length of its name.
+									if (elementCount > 1)
+										break;
+								}
+							}
+						}
+					}
+	
+					if (elementCount == 0)
+						state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorNoRootElement), new TextPositionRange(state.TokenReader.OffsetToPosition(state.TokenReader.Offset))));
+					else if (elementCount == 2)
+						state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorMultipleRootElements), new TextPositionRange(state.TokenReader.OffsetToPosition(element.StartOffset.Value + 1), state.TokenReader.OffsetToPosition(element.StartOffset.Value + 1 + (element.Name ?? String.Empty).Length))));
+				}
+			}
+
+			// Any parse error reported so far, from this method or earlier, marks the document as
+			// not well formed.
+			if (state.ParseErrors.Any())
+				context.IsWellFormed = false;
+		}
+		#endregion // PostAction_X4b
+	
+		#region PostAction_X8
+		/// <summary>
+		/// Performs the 'PostAction_X8' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void PostAction_X8(IParserState state) {
+			XmlParserContext context = state.CustomData as XmlParserContext;
+			if ((context == null) || (context.ElementStack.Count <= 0))
+				return;
+			
+			// The last match decides the outcome: anything other than the "children" label means
+			// the element had no content part, so its entry is popped without checking an end tag
+			// name.
+			IAstNodeMatch binding = state.AstNodeBuilder.Matches[state.AstNodeBuilder.Matches.Count - 1];
+			if (binding.Label != "children") {
+				context.ElementStack.Pop();
+				return;
+			}
+			if (!binding.Node.HasChildren)
+				return;
+	
+			IAstNode startTagNode = binding.Node.Children[0];
+			if (startTagNode != null) {
+				if (startTagNode.Id == (Int32)(XmlSyntaxNodeId.StartTag)) {
+					// The start offset moves forward one character only when the node spans at
+					// least one character, so a zero-length node never ends up with its start past
+					// its end.
+					if (startTagNode.StartOffset.HasValue && startTagNode.EndOffset.HasValue && (startTagNode.StartOffset.Value < startTagNode.EndOffset.Value))
+						startTagNode.StartOffset = startTagNode.StartOffset.Value + 1;
+				}
+				else
+					startTagNode = null;
+			}
+	
+			IAstNode endTagNode = binding.Node.Children[binding.Node.Children.Count - 1];
+			if ((endTagNode == null) || (endTagNode == startTagNode))
+				return;
+			if (endTagNode.Id != (Int32)(XmlSyntaxNodeId.EndTag)) {
+				// When the last child is not an end tag, that slot is set to null and the stack is
+				// left alone, so the element stays open for the unclosed tag checks.
+				binding.Node.Children[binding.Node.Children.Count - 1] = null;
+				return;
+			}
+	
+			// The start tag range is widened to reach the end tag, never narrowed, so it covers
+			// the element content.
+			if ((startTagNode != null) && startTagNode.EndOffset.HasValue && endTagNode.StartOffset.HasValue)
+				startTagNode.EndOffset = Math.Max(startTagNode.EndOffset.Value, endTagNode.StartOffset.Value);
+	
+			if (!endTagNode.StartOffset.HasValue || !endTagNode.EndOffset.HasValue)
+				return;
+	
+			String openNodeName = context.ElementStack.Peek().Value;
+			Int32 startOffset = endTagNode.StartOffset.Value;
+			Int32 endOffset = endTagNode.EndOffset.Value;
+			String endTagName;
+			// Offsets inside the snapshot read from it directly; anything else reads from the
+			// merged buffer, with a negative length clamped to zero.
+			if ((startOffset >= 0) && (endOffset <= state.Snapshot.Length))
+				endTagName = state.Snapshot.GetSubstring(new TextRange(startOffset, endOffset));
+			else
+				endTagName = state.Snapshot.GetMergedBufferReader().GetSubstring(startOffset, Math.Max(0, endOffset - startOffset));
+	
+			if (endTagName.StartsWith(ResourceStrings.AyI(1742), StringComparison.Ordinal))
+				endTagName = endTagName.Substring(2);
+			if (endTagName.EndsWith(ResourceStrings.AyI(1750), StringComparison.Ordinal))
+				endTagName = endTagName.Substring(0, endTagName.Length - 1);
+			// Trimming happens after the delimiters are stripped, so spaces between the name and
+			// the closing delimiter do not block a match.
+			endTagName = endTagName.Trim();
+	
+			// The stack is popped only on an exact ordinal name match; a mismatched end tag leaves
+			// the element open.
+			if ((String.Compare(openNodeName, endTagName, StringComparison.Ordinal) == 0))
+				context.ElementStack.Pop();
+		}
+		#endregion // PostAction_X8
+	
+		#region PostAction_XO
+		/// <summary>
+		/// Performs the 'PostAction_XO' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void PostAction_XO(IParserState state) {
+			XmlParserContext context = state.CustomData as XmlParserContext;
+			if (context != null)
+				context.ElementStack.Push(state.AstNodeBuilder.Matches[2].Node);
+		}
+		#endregion // PostAction_XO
+	
+		#region CheckEndTagEndDelimiterAction
+		/// <summary>
+		/// Performs the 'CheckEndTagEndDelimiterAction' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void CheckEndTagEndDelimiterAction(IParserState state) {
+			Int32 offset = state.TokenReader.Token.StartOffset;
+			// The token is expected to begin with the closing delimiter; if not, an error is
+			// reported over the token but parsing goes on.
+			if ((offset >= 0) && (offset <= state.Snapshot.Length) && (state.Snapshot[offset] != '>'))
+				state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalEndTagEndDelimiterErrorAlias)), state.TokenReader.Token.PositionRange));
+		}
+		#endregion // CheckEndTagEndDelimiterAction
+	
+		#region ReportExpectingEndTagParseError
+		/// <summary>
+		/// Performs the 'ReportExpectingEndTagParseError' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
+		private IParserErrorResult ReportExpectingEndTagParseError(IParserState state) {
+			state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalStartTagEndDelimiterErrorAlias)), state.TokenReader.LookAheadToken.PositionRange));
+			// NoReport is returned because this method already reported its own error.
+			return ParserErrorResults.NoReport;
+		}
+		#endregion // ReportExpectingEndTagParseError
+	
+		#region ReportMissingEndTagEndDelimiterParseError
+		/// <summary>
+		/// Performs the 'ReportMissingEndTagEndDelimiterParseError' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void ReportMissingEndTagEndDelimiterParseError(IParserState state) {
+			state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, ResourceStrings.AyI(1756)), state.TokenReader.Token.PositionRange));
+			// After the error, tokens are skipped to the next start tag end or empty element end.
+			ErrorRecoveryState_8(state);
+		}
+		#endregion // ReportMissingEndTagEndDelimiterParseError
+	
+		#region ReportMissingEndTagTextParseError
+		/// <summary>
+		/// Performs the 'ReportMissingEndTagTextParseError' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void ReportMissingEndTagTextParseError(IParserState state) {
+			// The error covers the single character after the token, clamped to the snapshot
+			// length, so a token at the end of the text gives an empty range instead of one past
+			// the end.
+			state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalEndTagTextErrorAlias)), new TextPositionRange(state.TokenReader.OffsetToPosition(state.TokenReader.Token.EndOffset), state.TokenReader.OffsetToPosition(Math.Min(state.Snapshot.Length, state.TokenReader.Token.EndOffset + 1)))));
+		}
+		#endregion // ReportMissingEndTagTextParseError
+	
+		#region ReportMissingStartTagNameParseError
+		/// <summary>
+		/// Performs the 'ReportMissingStartTagNameParseError' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void ReportMissingStartTagNameParseError(IParserState state) {
+			state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalStartTagNameErrorAlias)), new TextPositionRange(state.TokenReader.OffsetToPosition(state.TokenReader.Token.EndOffset), state.TokenReader.OffsetToPosition(Math.Min(state.Snapshot.Length, state.TokenReader.Token.EndOffset + 1)))));
+		}
+		#endregion // ReportMissingStartTagNameParseError
+	
+		#region ReportUnexpectedEndTagParseError
+		/// <summary>
+		/// Performs the 'ReportUnexpectedEndTagParseError' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void ReportUnexpectedEndTagParseError(IParserState state) {
+			XmlParserContext context = state.CustomData as XmlParserContext;
+			if (context == null)
+				return;
+	
+			if (context.ElementStack.Count > 0) {
+				String openNodeName = context.ElementStack.Peek().Value;
+				state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorExpectingEndTag, openNodeName), state.TokenReader.Token.PositionRange));
+			} else {
+				// With no open elements the end tag closes nothing, so the error names the end tag
+				// read from the second match.
+				String endTagName = state.AstNodeBuilder.Matches[1].Node.Value;
+				state.ReportError(new ParseError(ParseErrorLevel.Error, StringResources.GetString(SRName.ParseErrorNotExpectingEndTag, endTagName), state.TokenReader.Token.PositionRange));
+			}
+		}
+		#endregion // ReportUnexpectedEndTagParseError
+	
+		#region SkipWhiteSpaceAction
+		/// <summary>
+		/// Performs the 'SkipWhiteSpaceAction' action.
+		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
+		private void SkipWhiteSpaceAction(IParserState state) {
+			Int32 offset = state.TokenReader.Token.StartOffset;
+			// The expected separator is whitespace; otherwise the error is reported and tokens are
+			// skipped to the end of the start tag.
+			if ((offset >= 0) && (offset <= state.Snapshot.Length) && (!Char.IsWhiteSpace(state.Snapshot[offset]))) {
+				state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalStartTagAttributeNameErrorAlias)), state.TokenReader.Token.PositionRange));
+				ErrorRecoveryState_8(state);
+			}
+		}
+		#endregion // SkipWhiteSpaceAction
+	
+	}
+
+}
