@@ -15,6 +15,11 @@ namespace QuaneniaSoftware.Internal
 	{
 		private IXmlContext context;
 
+		public ElementContentProvider(IHighlightingStyleRegistry styleRegistry, IXmlContext context) : base(styleRegistry, context.SchemaResolver)
+		{
+			this.context = context;
+		}
+
 		[SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters", MessageId="QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation.HtmlContentProvider.Escape(System.String)")]
 		public override string GetHtmlSnippet()
 		{

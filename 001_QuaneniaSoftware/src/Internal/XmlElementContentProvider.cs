@@ -21,10 +21,13 @@ namespace QuaneniaSoftware.Internal {
     internal class TargetContentProvider : ContentProviderBase
     {
         /// <summary>
-        /// This is read without a null check in GetHtmlSnippet and is never assigned in this class,
-        /// so it must be set before a snippet is built.
+        /// Set by the constructor and read without a null check in GetHtmlSnippet.
         /// </summary>
         private IXmlContext context; // Type: QuaneniaSoftware.Text.Languages.Xml.IXmlContext
+
+        public TargetContentProvider(IHighlightingStyleRegistry styleRegistry, IXmlContext context) : base(styleRegistry, context.SchemaResolver) {
+            this.context = context;
+        }
 
         [SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters", MessageId="QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation.HtmlContentProvider.Escape(System.String)")]
         public override string GetHtmlSnippet() {

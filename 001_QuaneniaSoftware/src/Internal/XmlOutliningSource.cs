@@ -28,6 +28,16 @@ namespace QuaneniaSoftware.Internal
 		}
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="XmlOutliningSource"/> class from the top-level nodes of the parse data's AST.
+		/// </summary>
+		public XmlOutliningSource(QuaneniaSoftware.Text.Languages.Xml.IXmlParseData parseData) : base(parseData.Snapshot) {
+			if (parseData.Ast != null) {
+				foreach (var childNode in parseData.Ast.Children)
+					this.AddRangeNodes(childNode, 0);
+			}
+		}
+
+		/// <summary>
 		/// Only elements that have content produce a range; leaf elements, text and other nodes are
 		/// skipped along with their subtrees.
 		/// </summary>

@@ -13,6 +13,30 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
         private static QuaneniaSoftware.Products.AssemblyLicenseType mX;
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="XmlSyntaxLanguage"/> class and registers its services.
+        /// </summary>
+        public XmlSyntaxLanguage() : base("Xml") {
+            Bootstrap.Initialize();
+
+            // Lexing, parsing and the classification types that tokens are drawn with
+            var classificationTypeProvider = new XmlClassificationTypeProvider();
+            classificationTypeProvider.RegisterAll();
+            this.RegisterService<QuaneniaSoftware.Text.Languages.Xml.IXmlClassificationTypeProvider>(classificationTypeProvider);
+            this.RegisterService<QuaneniaSoftware.Text.Lexing.ILexer>(new XmlLexer(classificationTypeProvider));
+            this.RegisterService<QuaneniaSoftware.Text.Parsing.IParser>(new XmlParser(new XmlGrammar()));
+
+            // Editing services
+            this.RegisterService<QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.Outlining.IOutliner>(new XmlOutliner());
+            this.RegisterService<QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.ICompletionProvider>(new XmlCompletionProvider());
+            this.RegisterService<QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.IQuickInfoProvider>(new XmlQuickInfoProvider());
+            this.RegisterService<QuaneniaSoftware.Text.ILineCommenter>(new XmlLineCommenter());
+            this.RegisterService<QuaneniaSoftware.Text.ICodeBlockFinder>(new XmlCodeBlockFinder());
+            this.RegisterService<QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.INavigableSymbolProvider>(new XmlNavigableSymbolProvider());
+            this.RegisterService<QuaneniaSoftware.Text.IIndentProvider>(new XmlIndentProvider());
+            QuaneniaSoftware.Text.Languages.Xml.XmlSyntaxLanguageExtensions.RegisterXmlEndTagAutoCompleter(this, new XmlEndTagAutoCompleter());
+        }
+
+        /// <summary>
         /// Occurs when a listener has been notified that the document text is changed.
         /// </summary>
         /// <param name="editor"><see cref="QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.SyntaxEditor"/> which triggered the call.</param>

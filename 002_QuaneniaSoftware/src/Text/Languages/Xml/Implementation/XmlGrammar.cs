@@ -13,6 +13,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 	using QuaneniaSoftware.Text.Parsing.LLParser.Implementation;
 	using LLParserSR = QuaneniaSoftware.Products.Text.LLParser.SR;
 	using LLParserSRName = QuaneniaSoftware.Products.Text.LLParser.SRName;
+	using StringResources = QuaneniaSoftware.Products.Text.Addons.Xml.SR;
+	using XmlSyntaxNodeId = QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation.XmlAstNodeId;
 
 	/// <summary>
 	/// Represents the grammar for XML.
@@ -23,6 +25,184 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// The parser resource that formats an error message for an expected item.
 		/// </summary>
 		private const LLParserSRName ExpectedItemErrorName = (LLParserSRName)33;
+
+		/// <summary>
+		/// Initializes a new instance of the <see cref="XmlGrammar"/> class.
+		/// </summary>
+		public XmlGrammar()
+			: base("Xml") {
+
+			// Terminals
+			var entity = CreateTerminal(XmlTokenId.Entity, "Entity", null);
+			var text = CreateTerminal(XmlTokenId.Text, "Text", null);
+			var whiteSpace = CreateTerminal(XmlTokenId.WhiteSpace, "WhiteSpace", null);
+			var loneEndTagStart = CreateTerminal(XmlTokenId.LoneEndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
+			var loneStartTagStart = CreateTerminal(XmlTokenId.LoneStartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
+			var startTagText = CreateTerminal(XmlTokenId.StartTagText, "StartTagText", SRName.TerminalStartTagTextErrorAlias);
+			var startTagStart = CreateTerminal(XmlTokenId.StartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
+			var startTagEnd = CreateTerminal(XmlTokenId.StartTagEnd, "StartTagEndDelimiter", SRName.TerminalStartTagEndDelimiterErrorAlias);
+			var startTagName = CreateTerminal(XmlTokenId.StartTagName, "StartTagName", SRName.TerminalStartTagNameErrorAlias);
+			var attributeName = CreateTerminal(XmlTokenId.AttributeName, "StartTagAttributeName", SRName.TerminalStartTagAttributeNameErrorAlias);
+			var attributeValueText = CreateTerminal(XmlTokenId.AttributeValueText, "StartTagAttributeValueText", SRName.TerminalStartTagAttributeValueTextErrorAlias);
+			var attributeValueStart = CreateTerminal(XmlTokenId.AttributeValueStart, "StartTagAttributeValueStartDelimiter", SRName.TerminalStartTagAttributeValueStartDelimiterErrorAlias);
+			var attributeValueEnd = CreateTerminal(XmlTokenId.AttributeValueEnd, "StartTagAttributeValueEndDelimiter", SRName.TerminalStartTagAttributeValueEndDelimiterErrorAlias);
+			var endTagName = CreateTerminal(XmlTokenId.Name, "EndTagText", SRName.TerminalEndTagTextErrorAlias);
+			var endTagStart = CreateTerminal(XmlTokenId.EndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
+			var endTagEnd = CreateTerminal(XmlTokenId.TagEnd, "EndTagEndDelimiter", SRName.TerminalEndTagEndDelimiterErrorAlias);
+			var commentStart = CreateTerminal(XmlTokenId.CommentStart, "CommentStartDelimiter", SRName.TerminalCommentStartDelimiterErrorAlias);
+			var commentText = CreateTerminal(XmlTokenId.CommentText, "CommentText", SRName.TerminalCommentTextErrorAlias);
+			var commentEnd = CreateTerminal(XmlTokenId.CommentEnd, "CommentEndDelimiter", SRName.TerminalCommentEndDelimiterErrorAlias);
+			var piStart = CreateTerminal(XmlTokenId.ProcessingInstructionStart, "PIStartDelimiter", SRName.TerminalPIStartDelimiterErrorAlias);
+			var piText = CreateTerminal(XmlTokenId.ProcessingInstructionText, "PIText", SRName.TerminalPITextErrorAlias);
+			var piEnd = CreateTerminal(XmlTokenId.ProcessingInstructionEnd, "PIEndDelimiter", SRName.TerminalPIEndDelimiterErrorAlias);
+			var declarationStart = CreateTerminal(XmlTokenId.DeclarationStart, "DeclarationStartDelimiter", SRName.TerminalDeclarationStartDelimiterErrorAlias);
+			var declarationText = CreateTerminal(XmlTokenId.DeclarationText, "DeclarationText", SRName.TerminalDeclarationTextErrorAlias);
+			var declarationEnd = CreateTerminal(XmlTokenId.DeclarationEnd, "DeclarationEndDelimiter", SRName.TerminalDeclarationEndDelimiterErrorAlias);
+			var docTypeStart = CreateTerminal(XmlTokenId.DocumentTypeStart, "DocTypeDeclarationStartDelimiter", SRName.TerminalDocTypeDeclarationStartDelimiterErrorAlias);
+			var docTypeText = CreateTerminal(XmlTokenId.DocumentTypeText, "DocTypeDeclarationText", null);
+			var docTypeEnd = CreateTerminal(XmlTokenId.DocumentTypeEnd, "DocTypeDeclarationEndDelimiter", SRName.TerminalDocTypeDeclarationEndDelimiterErrorAlias);
+			var internalSubsetStart = CreateTerminal(XmlTokenId.InternalSubsetStart, "DocTypeDeclarationInternalSubsetStartDelimiter", SRName.TerminalDocTypeDeclarationInternalSubsetStartDelimiterErrorAlias);
+			var internalSubsetText = CreateTerminal(XmlTokenId.InternalSubsetText, "DocTypeDeclarationInternalSubsetText", SRName.TerminalDocTypeDeclarationInternalSubsetTextErrorAlias);
+			var internalSubsetEnd = CreateTerminal(XmlTokenId.InternalSubsetEnd, "DocTypeDeclarationInternalSubsetEndDelimiter", SRName.TerminalDocTypeDeclarationInternalSubsetEndDelimiterErrorAlias);
+			var cDataStart = CreateTerminal(XmlTokenId.CDataStart, "CDataStartDelimiter", SRName.TerminalCDataStartDelimiterErrorAlias);
+			var cDataText = CreateTerminal(XmlTokenId.CDataText, "CDataText", SRName.TerminalCDataTextErrorAlias);
+			var cDataEnd = CreateTerminal(XmlTokenId.CDataEnd, "CDataEndDelimiter", SRName.TerminalCDataEndDelimiterErrorAlias);
+
+			// Non-terminals: those given a node factory build that node, the others hand their matches on
+			var compilationUnit = new NonTerminal("CompilationUnit", () => new CompilationUnit());
+			var element = new NonTerminal("Element", () => new Element());
+			var attribute = new NonTerminal("ElementAttribute", () => new ElementAttribute());
+			var endTag = new NonTerminal("EndTag", () => new EndTag());
+			var unexpectedEndTag = new NonTerminal("UnexpectedEndTag");
+			var comment = new NonTerminal("Comment", () => new Comment());
+			var cDataSection = new NonTerminal("CDataSection", () => new CDataSection());
+			var processingInstruction = new NonTerminal("ProcessingInstruction", () => new ProcessingInstruction());
+			var declaration = new NonTerminal("Declaration", () => new Declaration());
+			var docTypeDeclaration = new NonTerminal("DocTypeDeclaration");
+
+			// Markup that may stand in element content and, but for end tags, at the top level
+			var markup = element
+				| comment
+				| cDataSection
+				| processingInstruction
+				| text
+				| whiteSpace
+				| entity
+				| unexpectedEndTag.When(Guard_ESTOEE)
+				| loneStartTagStart.OnComplete(ReportMissingStartTagNameParseError)
+				| loneEndTagStart.OnComplete(ReportMissingEndTagTextParseError);
+
+			compilationUnit.InitializeAction = InitAction_XO;
+			compilationUnit.Production = (declaration | docTypeDeclaration | markup).ZeroOrMore();
+			compilationUnit.CompleteActions.Add(BuildCompilationUnit);
+			compilationUnit.CompleteActions.Add(PostAction_X4b);
+
+			// An element's content is grouped under the "children" label, from the '>' to its end tag
+			var attributeValue = attributeValueStart + attributeValueText.Optional() + attributeValueEnd;
+			var elementContent = (startTagEnd + markup.ZeroOrMore() + endTag.When(Guard_Recover).Optional())["children"].When(Guard_ISEL);
+			element.Production = startTagStart
+				+ startTagName.OnComplete(PostAction_XO)
+				+ (startTagText.OnComplete(SkipWhiteSpaceAction) | attribute).ZeroOrMore()
+				+ (elementContent | startTagEnd).OnError(ReportExpectingEndTagParseError);
+			element.CompleteActions.Add(PA_XD);
+			element.CompleteActions.Add(PostAction_X8);
+			element.CompleteActions.Add(BuildElement);
+
+			attribute.Production = (attributeName + attributeValue.Optional()) | attributeValue;
+			attribute.CompleteActions.Add(BuildElementAttribute);
+
+			endTag.Production = endTagStart + endTagName
+				+ (endTagEnd.OnComplete(CheckEndTagEndDelimiterAction) | Grammar.Empty.OnComplete(ReportMissingEndTagEndDelimiterParseError));
+			unexpectedEndTag.Production = endTagStart + endTagName + endTagEnd.Optional();
+			unexpectedEndTag.CompleteActions.Add(ReportUnexpectedEndTagParseError);
+
+			comment.Production = commentStart + commentText.Optional() + commentEnd.OnError(ErrorRecoveryState_7);
+			cDataSection.Production = cDataStart + cDataText.Optional() + cDataEnd.OnError(ErrorRecoveryState_7);
+			processingInstruction.Production = piStart + piText.Optional() + piEnd.OnError(ErrorRecoveryState_7);
+			declaration.Production = declarationStart + declarationText.Optional() + declarationEnd.OnError(ErrorRecoveryState_6);
+			docTypeDeclaration.Production = docTypeStart
+				+ (docTypeText | (internalSubsetStart + internalSubsetText.Optional() + internalSubsetEnd)).ZeroOrMore()
+				+ docTypeEnd.OnError(ErrorRecoveryState_6);
+			docTypeDeclaration.CompleteActions.Add(RemoveInvalidMatchAction);
+
+			this.Root = compilationUnit;
+		}
+
+		#region AST construction
+
+		/// <summary>
+		/// Creates a terminal whose error messages name it with the specified resource.
+		/// </summary>
+		private static Terminal CreateTerminal(Int32 tokenId, String key, SRName? errorAlias) {
+			return new Terminal(tokenId, key) { ErrorAlias = (errorAlias.HasValue ? StringResources.GetString(errorAlias.Value) : key) };
+		}
+
+		/// <summary>
+		/// Returns the nodes of the matches that are nodes of the XML AST, leaving out matched tokens.
+		/// </summary>
+		private static IAstNode[] GetXmlNodes(System.Collections.Generic.IEnumerable<IAstNode> nodes) {
+			return nodes.Where(n => (n != null) && (n.Id >= XmlAstNodeId.CompilationUnit) && (n.Id <= XmlAstNodeId.ProcessingInstruction)).ToArray();
+		}
+
+		/// <summary>
+		/// Adds the top-level nodes to the compilation unit.
+		/// </summary>
+		private void BuildCompilationUnit(IParserState state) {
+			CompilationUnit compilationUnit = (CompilationUnit)state.AstNodeBuilder.Matches[0].Node;
+			foreach (IAstNode node in GetXmlNodes(state.AstNodeBuilder.Matches.Skip(1).Select(m => m.Node)))
+				compilationUnit.Nodes.Add(node);
+			compilationUnit.StartOffset = 0;
+			compilationUnit.EndOffset = state.Snapshot.Length;
+		}
+
+		/// <summary>
+		/// Fills the element with its name, attributes, content and end tag.
+		/// </summary>
+		private void BuildElement(IParserState state) {
+			Element element = (Element)state.AstNodeBuilder.Matches[0].Node;
+			element.Name = state.AstNodeBuilder.Matches[2].Node.Value;
+			foreach (IAstNodeMatch match in state.AstNodeBuilder.Matches.Skip(3)) {
+				ElementAttribute attribute = match.Node as ElementAttribute;
+				if (attribute != null)
+					element.Attributes.Add(attribute);
+			}
+
+			IAstNodeMatch children = state.AstNodeBuilder.Matches.LastOrDefault(n => (n.Label == "children"));
+			if (children != null) {
+				System.Collections.Generic.IList<IAstNode> nodes = children.Node.Children;
+				element.EndTag = nodes[nodes.Count - 1] as EndTag;
+				ElementContent content = new ElementContent();
+				foreach (IAstNode node in GetXmlNodes(nodes.Skip(1)))
+					if (node != element.EndTag)
+						content.Nodes.Add(node);
+				// The content runs from the start tag's '>' to the end tag, or to the end of the group
+				content.StartOffset = nodes[0].EndOffset;
+				content.EndOffset = (element.EndTag != null ? element.EndTag.StartOffset : children.Node.EndOffset);
+				element.Content = content;
+			}
+		}
+
+		/// <summary>
+		/// Fills the attribute with its name and value text.
+		/// </summary>
+		private void BuildElementAttribute(IParserState state) {
+			ElementAttribute attribute = (ElementAttribute)state.AstNodeBuilder.Matches[0].Node;
+			foreach (IAstNodeMatch match in state.AstNodeBuilder.Matches.Skip(1)) {
+				switch (match.Node.Id) {
+					case XmlTokenId.AttributeName:
+						attribute.Name = match.Node.Value;
+						break;
+					case XmlTokenId.AttributeValueStart:
+						attribute.TextValue = String.Empty;
+						break;
+					case XmlTokenId.AttributeValueText:
+						attribute.TextValue = match.Node.Value;
+						break;
+				}
+			}
+		}
+
+		#endregion
 	
 		#region ErrorRecoveryState_6
 		/// <summary>

@@ -58,7 +58,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 			return new ParseError(ParseErrorLevel.Error, message, new TextPositionRange(position, endPosition));
 		}
 		
-		private static XmlParserContext CreateParserContext(ISyntaxLanguage language)
+		private static System.Xml.XmlParserContext CreateParserContext(ISyntaxLanguage language)
 		{
 			IXmlSchemaResolver schemaResolver = (language != null) ? language.GetService<IXmlSchemaResolver>() : null;
 			if (schemaResolver != null && schemaResolver.DefaultNamespacePrefixMappings != null && schemaResolver.DefaultNamespacePrefixMappings.Count > 0)
@@ -73,7 +73,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 						namespaceManager.AddNamespace(entry.Key, entry.Value);
 					}
 				}
-				return new XmlParserContext(nameTable, namespaceManager, null, XmlSpace.Default);
+				return new System.Xml.XmlParserContext(nameTable, namespaceManager, null, XmlSpace.Default);
 			}
 			return null;
 		}
@@ -153,7 +153,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 			}
 		}
 		
-		protected virtual XmlReader CreateXmlReader(TextReader reader, XmlReaderSettings settings, XmlParserContext context)
+		protected virtual XmlReader CreateXmlReader(TextReader reader, XmlReaderSettings settings, System.Xml.XmlParserContext context)
 		{
 			return XmlReader.Create(reader, settings, context);
 		}
@@ -188,7 +188,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 					if (settings != null && settings.ValidationType != ValidationType.None)
 					{
 						settings.ValidationEventHandler += validationHandler;
-						XmlParserContext context = XmlValidator.CreateParserContext(request.Language);
+						System.Xml.XmlParserContext context = XmlValidator.CreateParserContext(request.Language);
 						string path = null;
 						XmlValidationMode mode = this._mode;
 						if (mode == XmlValidationMode.Dtd || mode == XmlValidationMode.SchemaWithDtd)

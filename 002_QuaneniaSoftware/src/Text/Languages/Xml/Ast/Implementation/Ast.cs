@@ -189,6 +189,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
 		[Description("Processing instruction")]
 		public const Int32 ProcessingInstruction = 15008;
 
+		/// <summary>An ID for the start tag, which no node of this AST has.</summary>
+		[Description("Start tag")]
+		public const Int32 StartTag = 15009;
+
 		/// <summary>
 		/// Gets the minimum possible value for an AST node ID provided by this provider.
 		/// </summary>

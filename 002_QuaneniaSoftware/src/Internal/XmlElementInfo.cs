@@ -1,0 +1,80 @@
+namespace QuaneniaSoftware.Internal
+{
+	using System.Collections.Generic;
+	using QuaneniaSoftware.Text;
+	using QuaneniaSoftware.Text.Parsing;
+
+	/// <summary>
+	/// Gathers what is known of one element while an XML context is built: its name and its range,
+	/// its AST node, its attribute names, the namespaces it declares and the range of its end tag.
+	/// </summary>
+	internal class XmlElementInfo
+	{
+		private IAstNode astNode;
+		private TextSnapshotRange nameRange;
+		private string name;
+		private List<ElementName> attributes = new List<ElementName>();
+		private Dictionary<string, string> namespaceDeclarations = new Dictionary<string, string>();
+		private TextSnapshotRange? endTagRange;
+
+		/// <summary>Returns the AST node of the element, if it came from the AST.</summary>
+		public IAstNode Dp()
+		{
+			return astNode;
+		}
+
+		/// <summary>Sets the AST node of the element.</summary>
+		public void XP(IAstNode value)
+		{
+			astNode = value;
+		}
+
+		/// <summary>Returns the range of the element's name in its start tag.</summary>
+		public TextSnapshotRange NIk()
+		{
+			return nameRange;
+		}
+
+		/// <summary>Sets the range of the element's name in its start tag.</summary>
+		public void SI8(TextSnapshotRange value)
+		{
+			nameRange = value;
+		}
+
+		/// <summary>Returns the element's name: the one that was set, else the text of its name range.</summary>
+		public string GetName()
+		{
+			return name ?? (nameRange.Text ?? string.Empty).Trim();
+		}
+
+		/// <summary>Sets the element's name.</summary>
+		public void jIG(string value)
+		{
+			name = value;
+		}
+
+		/// <summary>Returns the names of the element's attributes.</summary>
+		public List<ElementName> pF()
+		{
+			return attributes;
+		}
+
+		/// <summary>Returns the namespaces the element declares, keyed by prefix; the default namespace has the empty prefix.</summary>
+		public Dictionary<string, string> rIy()
+		{
+			return namespaceDeclarations;
+		}
+
+		/// <summary>Returns the range of the element's end tag, or <see langword="null"/> when it has none.</summary>
+		public TextSnapshotRange? Dz()
+		{
+			return endTagRange;
+		}
+
+		/// <summary>Sets the range of the element's end tag.</summary>
+		public void jIN(TextSnapshotRange? value)
+		{
+			endTagRange = value;
+		}
+	}
+}

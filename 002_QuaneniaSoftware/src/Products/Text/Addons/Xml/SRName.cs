@@ -1,0 +1,40 @@
+namespace QuaneniaSoftware.Products.Text.Addons.Xml {
+	/// <summary>
+	///   Names the string resources of this assembly; each name is the key of a resource.
+	/// </summary>
+	public enum SRName {
+		ParseErrorExpectingEndTag,
+		ParseErrorMultipleRootElements,
+		ParseErrorNoRootElement,
+		ParseErrorNotExpectingEndTag,
+		ParseErrorTagNotClosed,
+		TerminalCDataEndDelimiterErrorAlias,
+		TerminalCDataStartDelimiterErrorAlias,
+		TerminalCDataTextErrorAlias,
+		TerminalCommentEndDelimiterErrorAlias,
+		TerminalCommentStartDelimiterErrorAlias,
+		TerminalCommentTextErrorAlias,
+		TerminalDeclarationEndDelimiterErrorAlias,
+		TerminalDeclarationStartDelimiterErrorAlias,
+		TerminalDeclarationTextErrorAlias,
+		TerminalDocTypeDeclarationEndDelimiterErrorAlias,
+		TerminalDocTypeDeclarationInternalSubsetEndDelimiterErrorAlias,
+		TerminalDocTypeDeclarationInternalSubsetStartDelimiterErrorAlias,
+		TerminalDocTypeDeclarationInternalSubsetTextErrorAlias,
+		TerminalDocTypeDeclarationStartDelimiterErrorAlias,
+		TerminalEndTagEndDelimiterErrorAlias,
+		TerminalEndTagStartDelimiterErrorAlias,
+		TerminalEndTagTextErrorAlias,
+		TerminalPIEndDelimiterErrorAlias,
+		TerminalPIStartDelimiterErrorAlias,
+		TerminalPITextErrorAlias,
+		TerminalStartTagAttributeNameErrorAlias,
+		TerminalStartTagAttributeValueEndDelimiterErrorAlias,
+		TerminalStartTagAttributeValueStartDelimiterErrorAlias,
+		TerminalStartTagAttributeValueTextErrorAlias,
+		TerminalStartTagEndDelimiterErrorAlias,
+		TerminalStartTagNameErrorAlias,
+		TerminalStartTagStartDelimiterErrorAlias,
+		TerminalStartTagTextErrorAlias,
+	}
+}

@@ -1,0 +1,14 @@
+using System;
+using QuaneniaSoftware.Text.Parsing.LLParser;
+
+namespace QuaneniaSoftware.Text.Languages.Xml
+{
+	/// <summary>
+	/// Represents the result of parsing an XML document.
+	/// </summary>
+	public interface IXmlParseData : ILLParseData
+	{
+		/// <summary>Gets a value indicating whether the document is well-formed.</summary>
+		Boolean IsWellFormed { get; }
+	}
+}
