@@ -198,9 +198,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 // RefName is an empty name, not null, on a declaration with no ref; a lookup with
                 // it finds nothing, so the element itself is returned.
                 if ((element.RefName != null)) {
-                    XmlSchemaElement refElement = this.GetGlobalSchemaElement(element.RefName);
-                    // If the referenced element is not found, for example because it is abstract,
-                    // the reference itself is returned unchanged.
+                    // Abstract elements are looked up too, so that a reference to an abstract head
+                    // resolves to the head and is left out as abstract.
+                    XmlSchemaSet set = this.SchemaSet;
+                    XmlSchemaElement refElement = ((set != null) && (set.GlobalElements != null)) ? set.GlobalElements[element.RefName] as XmlSchemaElement : null;
+                    // If the referenced element is not found, the reference itself is returned
+                    // unchanged.
                     if ((refElement != null)) {
                         return refElement;
                     }
