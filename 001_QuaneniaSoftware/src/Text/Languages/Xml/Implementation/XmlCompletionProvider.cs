@@ -24,7 +24,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
         /// <param name="completionItems">A <see cref="Dictionary&lt;String, ICompletionItem&gt;"/> collection to which the new completion item should be added.</param>
         /// <param name="context">The <see cref="IXmlContext"/> at the current selection.</param>
         /// <param name="insertPrefix">A string to insert before the completion text.</param>
-        /// <param name="includeCommitCharacter"><b>true</b> to include the <c>&lt;</c>; otherwise, <b>false</b>.</param>
+        /// <param name="includeCommitCharacter"><b>true</b> to include the <c>/</c>; otherwise, <b>false</b>.</param>
         /// <returns>
         /// <b>true</b> if an unclosed element was found; otherwise, <b>false</b>.
         /// </returns>
@@ -43,10 +43,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
                         if (!element.EndTagSnapshotRange.HasValue) {
                             result = true;
 
-                            // With the commit character the completion reads like "<name"; without
+                            // With the commit character the completion reads like "/name"; without
                             // it the text is just the start tag name, as when the user has already
                             // typed the "</" part.
-                            var completion = (includeCommitCharacter ? "<" : string.Empty) + element.StartTagNameSnapshotRange.Text;
+                            var completion = (includeCommitCharacter ? "/" : string.Empty) + element.StartTagNameSnapshotRange.Text;
 
                             // See if there is already a ">" after the insert position
                             bool includeCompletionEnd = true;
