@@ -63,7 +63,7 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 				reader.Offset = offset;
 				if (matchTagNameToStart(reader, text1))
 				{
-					reader.Snapshot.Document.InsertText(TextChangeTypes.AutoComplete, offset, "=\"" + text1 + ">", new TextChangeOptions { CheckReadOnly = true, RetainSelection = true });
+					reader.Snapshot.Document.InsertText(TextChangeTypes.AutoComplete, offset, "</" + text1 + ">", new TextChangeOptions { CheckReadOnly = true, RetainSelection = true });
 				}
 			}
 			else
