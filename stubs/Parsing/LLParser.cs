@@ -84,18 +84,12 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 	{
 		private readonly ITextBufferReader reader;
 		private readonly IList<IToken> tokens;
-		private readonly List<int> lineStarts = new List<int> { 0 };
 		private int index;
 
 		public TokenReader(ITextBufferReader reader, ILexer lexer)
 		{
 			this.reader = reader;
 			tokens = lexer.GetTokens(reader);
-			for (int offset = 0; offset < reader.Length; offset++) {
-				char c = reader.GetSubstring(offset, 1)[0];
-				if ((c == '\n') || ((c == '\r') && ((offset + 1 >= reader.Length) || (reader.GetSubstring(offset + 1, 1)[0] != '\n'))))
-					lineStarts.Add(offset + 1);
-			}
 		}
 
 		public IToken Token { get; private set; }
@@ -127,10 +121,15 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 
 		public TextPosition OffsetToPosition(int offset)
 		{
-			int line = lineStarts.BinarySearch(offset);
-			if (line < 0)
-				line = ~line - 1;
-			return new TextPosition(line + reader.PositionDelta.Line, offset - lineStarts[line] + (line == 0 ? reader.PositionDelta.Character : 0));
+			reader.Push();
+			try {
+				reader.Offset = offset;
+				var position = reader.Position;
+				return new TextPosition(position.Line + reader.PositionDelta.Line, position.Character + (position.Line == 0 ? reader.PositionDelta.Character : 0));
+			}
+			finally {
+				reader.Pop();
+			}
 		}
 	}
 

@@ -39,11 +39,11 @@ namespace QuaneniaSoftware.Internal
 			startTagNameSnapshotRange = elementInfo.NIk();
 			endTagSnapshotRange = elementInfo.Dz();
 
-			// Only the first colon splits the name, as for attribute names.
-			string fullName = elementInfo.GetName();
-			int colon = fullName.IndexOf(":", StringComparison.Ordinal);
-			namespacePrefix = (colon != -1) ? fullName.Substring(0, colon).Trim() : null;
-			name = (colon != -1) ? fullName.Substring(colon + 1).Trim() : fullName;
+			// The name range is split into prefix and local name as an attribute name is.
+			ElementName elementName = new ElementName();
+			elementName.SetNameRange(startTagNameSnapshotRange);
+			namespacePrefix = elementName.GetNamespacePrefix();
+			name = elementName.Name ?? string.Empty;
 
 			// Unlike an attribute, an unprefixed element takes the default namespace.
 			string ns;

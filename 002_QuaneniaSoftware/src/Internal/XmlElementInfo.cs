@@ -41,13 +41,7 @@ namespace QuaneniaSoftware.Internal
 			nameRange = value;
 		}
 
-		/// <summary>Returns the element's name: the one that was set, else the text of its name range.</summary>
-		public string GetName()
-		{
-			return name ?? (nameRange.Text ?? string.Empty).Trim();
-		}
-
-		/// <summary>Sets the element's name.</summary>
+		/// <summary>Sets the element's trimmed name, as the AST gives it; the name range holds the same text.</summary>
 		public void jIG(string value)
 		{
 			name = value;
