@@ -28,13 +28,20 @@ public class IntelliPromptTests
 
 	private const string OtherSchema = "<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='urn:o'><xs:element name='other'/></xs:schema>";
 
+	private const string LibrarySchema = @"<xs:schema xmlns:xs='http://www.w3.org/2001/XMLSchema' targetNamespace='urn:t' elementFormDefault='qualified'>
+<xs:element name='library'><xs:complexType><xs:sequence>
+ <xs:element name='book' maxOccurs='unbounded'><xs:complexType><xs:attribute name='isbn'/><xs:attribute name='lang'/></xs:complexType></xs:element>
+ <xs:element name='note'/>
+</xs:sequence></xs:complexType></xs:element>
+</xs:schema>";
+
 	/// <summary>Opens the text, less its '|', in an editor with the caret where the '|' was.</summary>
-	internal static SyntaxEditor Open(string text, bool withSchema = true)
+	internal static SyntaxEditor Open(string text, bool withSchema = true, string schema = Schema)
 	{
 		var language = new XmlSyntaxLanguage();
 		if (withSchema) {
 			var resolver = new XmlSchemaResolver();
-			resolver.AddSchemaFromString(Schema);
+			resolver.AddSchemaFromString(schema);
 			resolver.AddSchemaFromString(OtherSchema);
 			resolver.DefaultNamespace = "urn:t";
 			language.RegisterXmlSchemaResolver(resolver);
@@ -117,6 +124,20 @@ public class IntelliPromptTests
 	public void CompletionOffersWhatTheContextAllows(string text, string expected)
 	{
 		Assert.Equal(expected, DescribeCompletion(text));
+	}
+
+	[Fact]
+	public void StartTagWithoutItsEndDescribesItsOwnElement()
+	{
+		// The start tag ends at the next '<', whether a start or an end tag follows
+		foreach (var text in new[] { "<library>\n  <book |\n  <note/>\n</library>", "<library>\n  <book |\n</library>" }) {
+			var editor = Open(text, schema: LibrarySchema);
+			Assert.Equal("book", new XmlContextFactory().CreateContext(editor.ActiveView.Selection.EndSnapshotOffset).TargetElement.Name);
+			Assert.Equal("isbn=\"\", lang=\"\"", string.Join(", ", RequestCompletion(editor).Items.Select(i => i.AutoCompletePreText)));
+		}
+		var view = Open("<library>\n  <book isbn='1'\n  <note/>\n</library>", schema: LibrarySchema).ActiveView;
+		Assert.True(view.RequestQuickInfoSession(14));
+		Assert.Contains(">Element</color></b><offset x='5'/>book</offset>", (string)view.SyntaxEditor.IntelliPrompt.Sessions.OfType<QuickInfoSession>().Single().Content);
 	}
 
 	[Fact]

@@ -52,7 +52,7 @@ public class LexingTests
 		Assert.Equal("12007/1/Delimiter:<|12009/2/Name:a|12006/2/-: |12010/2/Attribute:b|12013/2/Delimiter: = \"|12012/3/AttributeValue:x>\n<c d=|12014/3/Delimiter:\"|-1/2/-:|",
 			DescribeTokens("<a b = \"x>\n<c d=\""));
 		// A lone '<' or '</' that no name follows; white space and '/' in a start tag are its other text
-		Assert.Equal("12005/1/Delimiter:<|12003/1/-:\n|12004/1/Delimiter:</|12003/1/-: |12007/1/Delimiter:<|12009/2/Name:a|12006/2/-: |12006/2/-:/|12006/2/-: |12007/1/Delimiter:<|12009/2/Name:b|-1/2/-:|",
+		Assert.Equal("12005/1/Delimiter:<|12003/1/-:\n|12004/1/Delimiter:</|12003/1/-: |12007/1/Delimiter:<|12009/2/Name:a|12006/2/-: |12006/2/-:/|12006/2/-: |12011/2/-:|12007/1/Delimiter:<|12009/2/Name:b|-1/2/-:|",
 			DescribeTokens("<\n</ <a / <b"));
 	}
 

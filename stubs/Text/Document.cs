@@ -311,6 +311,7 @@ namespace QuaneniaSoftware.Text.Implementation
 	{
 		private readonly TextSnapshot snapshot;
 		private int offset;
+		private int index;
 
 		public TextSnapshotReader(TextSnapshot snapshot, int offset)
 		{
@@ -321,9 +322,13 @@ namespace QuaneniaSoftware.Text.Implementation
 		public ITextSnapshot Snapshot => snapshot;
 		public ISyntaxLanguage Language => (snapshot.Document as ICodeDocument)?.Language;
 
+		/// <summary>Setting the offset moves to the token that contains it; token moves also reach zero-length tokens.</summary>
 		public int Offset {
 			get { return offset; }
-			set { offset = Math.Max(0, Math.Min(value, snapshot.Length)); }
+			set {
+				offset = Math.Max(0, Math.Min(value, snapshot.Length));
+				index = IndexAt(offset);
+			}
 		}
 
 		public ITextSnapshotLine SnapshotLine => snapshot.Lines[snapshot.OffsetToPosition(offset).Line];
@@ -339,14 +344,14 @@ namespace QuaneniaSoftware.Text.Implementation
 		public bool IsAtSnapshotStart => offset == 0;
 		public bool IsAtSnapshotEnd => offset == snapshot.Length;
 		public bool IsAtTokenStart => (Token != null) && (Token.StartOffset == offset);
-		public IToken Token => TokenAt(IndexAt(offset));
+		public IToken Token => TokenAt(index);
 		public string TokenText => (Token != null) ? snapshot.GetSubstring(Token.TextRange) : null;
 
 		private IList<IToken> Tokens => snapshot.Tokens;
 
-		private IToken TokenAt(int index) { return ((index >= 0) && (index < Tokens.Count)) ? Tokens[index] : null; }
+		private IToken TokenAt(int at) { return ((at >= 0) && (at < Tokens.Count)) ? Tokens[at] : null; }
 
-		/// <summary>The index of the token that starts at or contains the offset; the end token at the end of the text.</summary>
+		/// <summary>The index of the token that contains the offset; the end token at the end of the text.</summary>
 		private int IndexAt(int at)
 		{
 			var tokens = Tokens;
@@ -355,30 +360,52 @@ namespace QuaneniaSoftware.Text.Implementation
 				int middle = (low + high) / 2;
 				var token = tokens[middle];
 				if (at < token.StartOffset) high = middle - 1;
-				else if ((at >= token.EndOffset) && (token.Length > 0)) low = middle + 1;
+				else if (at >= token.EndOffset) low = middle + 1;
 				else return middle;
 			}
-			return -1;
+			return ((tokens.Count > 0) && (at == tokens[tokens.Count - 1].StartOffset)) ? tokens.Count - 1 : -1;
+		}
+
+		private bool MoveTo(int at)
+		{
+			var token = TokenAt(at);
+			if (token == null)
+				return false;
+			index = at;
+			offset = token.StartOffset;
+			return true;
 		}
 
 		public char PeekCharacter() { return (offset < snapshot.Length) ? snapshot[offset] : '\0'; }
 
 		public char PeekCharacterReverse() { return (offset > 0) ? snapshot[offset - 1] : '\0'; }
 
-		public char ReadCharacter() { return (offset < snapshot.Length) ? snapshot[offset++] : '\0'; }
+		public char ReadCharacter()
+		{
+			if (offset >= snapshot.Length)
+				return '\0';
+			Offset = offset + 1;
+			return snapshot[offset - 1];
+		}
 
-		public char ReadCharacterReverse() { return (offset > 0) ? snapshot[--offset] : '\0'; }
+		public char ReadCharacterReverse()
+		{
+			if (offset <= 0)
+				return '\0';
+			Offset = offset - 1;
+			return snapshot[offset];
+		}
 
 		public IToken PeekToken() { return Token; }
 
-		public IToken PeekTokenReverse() { return (offset > 0) ? TokenAt(IndexAt(offset - 1)) : null; }
+		public IToken PeekTokenReverse() { return ((Token != null) && (offset > Token.StartOffset)) ? Token : TokenAt(index - 1); }
 
 		public IToken ReadToken()
 		{
 			var token = Token;
-			if ((token == null) || IsAtSnapshotEnd)
+			if ((token == null) || (index == Tokens.Count - 1))
 				return null;
-			offset = token.EndOffset;
+			MoveTo(index + 1);
 			return token;
 		}
 
@@ -386,59 +413,32 @@ namespace QuaneniaSoftware.Text.Implementation
 		{
 			var token = PeekTokenReverse();
 			if (token != null)
-				offset = token.StartOffset;
+				MoveTo((token == Token) ? index : index - 1);
 			return token;
 		}
 
-		public bool GoToCurrentTokenStart()
-		{
-			var token = Token;
-			if (token == null)
-				return false;
-			offset = token.StartOffset;
-			return true;
-		}
+		public bool GoToCurrentTokenStart() { return MoveTo(index); }
 
-		public bool GoToNextToken()
-		{
-			var token = TokenAt(IndexAt(offset) + 1);
-			if (token == null)
-				return false;
-			offset = token.StartOffset;
-			return true;
-		}
+		public bool GoToNextToken() { return (index >= 0) && MoveTo(index + 1); }
 
-		public bool GoToPreviousToken()
-		{
-			int index = IndexAt(offset);
-			var token = (index > 0) ? TokenAt(index - 1) : null;
-			if (token == null)
-				return false;
-			offset = token.StartOffset;
-			return true;
-		}
+		public bool GoToPreviousToken() { return (index > 0) && MoveTo(index - 1); }
 
 		public bool GoToNextTokenWithId(params int[] ids)
 		{
-			int index = IndexAt(offset);
 			if (index < 0)
 				return false;
 			for (int next = index + 1; next < Tokens.Count; next++) {
-				if (Array.IndexOf(ids, Tokens[next].Id) >= 0) {
-					offset = Tokens[next].StartOffset;
-					return true;
-				}
+				if (Array.IndexOf(ids, Tokens[next].Id) >= 0)
+					return MoveTo(next);
 			}
 			return false;
 		}
 
 		public bool GoToPreviousTokenWithId(params int[] ids)
 		{
-			for (int previous = IndexAt(offset) - 1; previous >= 0; previous--) {
-				if (Array.IndexOf(ids, Tokens[previous].Id) >= 0) {
-					offset = Tokens[previous].StartOffset;
-					return true;
-				}
+			for (int previous = index - 1; previous >= 0; previous--) {
+				if (Array.IndexOf(ids, Tokens[previous].Id) >= 0)
+					return MoveTo(previous);
 			}
 			return false;
 		}

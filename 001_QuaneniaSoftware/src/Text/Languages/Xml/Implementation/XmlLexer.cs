@@ -254,8 +254,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 				char c = text[index];
 				if (c == '<')
 				{
-					// An unclosed start tag ends where the next markup begins.
-					state = XmlLexicalStateId.Default;
+					// An unclosed start tag ends where the next markup begins, with a zero-length token.
+					Add(XmlTokenId.EmptyElementEnd, 0, XmlLexicalStateId.Default);
 					return;
 				}
 				if (c == '>')

@@ -41,6 +41,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			var startTagText = CreateTerminal(XmlTokenId.StartTagText, "StartTagText", SRName.TerminalStartTagTextErrorAlias);
 			var startTagStart = CreateTerminal(XmlTokenId.StartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
 			var startTagEnd = CreateTerminal(XmlTokenId.StartTagEnd, "StartTagEndDelimiter", SRName.TerminalStartTagEndDelimiterErrorAlias);
+			var emptyElementEnd = CreateTerminal(XmlTokenId.EmptyElementEnd, "EmptyElementEnd", null);
 			var startTagName = CreateTerminal(XmlTokenId.StartTagName, "StartTagName", SRName.TerminalStartTagNameErrorAlias);
 			var attributeName = CreateTerminal(XmlTokenId.AttributeName, "StartTagAttributeName", SRName.TerminalStartTagAttributeNameErrorAlias);
 			var attributeValueText = CreateTerminal(XmlTokenId.AttributeValueText, "StartTagAttributeValueText", SRName.TerminalStartTagAttributeValueTextErrorAlias);
@@ -103,6 +104,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			element.Production = startTagStart
 				+ startTagName.OnComplete(PostAction_XO)
 				+ (startTagText.OnComplete(SkipWhiteSpaceAction) | attribute).ZeroOrMore()
+				+ emptyElementEnd.Optional()
 				+ (elementContent | startTagEnd).OnError(ReportExpectingEndTagParseError);
 			element.CompleteActions.Add(PA_XD);
 			element.CompleteActions.Add(PostAction_X8);

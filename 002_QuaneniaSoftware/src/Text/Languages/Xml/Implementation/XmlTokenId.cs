@@ -27,7 +27,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		public const Int32 StartTagName = 12009;
 		/// <summary>An attribute name.</summary>
 		public const Int32 AttributeName = 12010;
-		/// <summary>An end of a start tag besides <see cref="StartTagEnd"/>; the lexer does not produce it.</summary>
+		/// <summary>The zero-length end of a start tag that no "&gt;" closes, at the "&lt;" of the markup that follows.</summary>
 		public const Int32 EmptyElementEnd = 12011;
 		/// <summary>The text of an attribute value.</summary>
 		public const Int32 AttributeValueText = 12012;
