@@ -119,4 +119,20 @@ public class ParsingTests
 		Assert.Empty(new XmlValidator().Validate(request, null));
 		Assert.Throws<ArgumentNullException>(() => new XmlValidator().Validate(null, null));
 	}
+
+	[Fact]
+	public void ValidatorReadsAnExternalDtdFromDtdPath()
+	{
+		var folder = System.IO.Directory.CreateTempSubdirectory().FullName;
+		System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "shelf.dtd"), "<!ELEMENT shelf (vol*)><!ELEMENT vol (#PCDATA)>");
+		var language = new XmlSyntaxLanguage();
+		language.RegisterXmlValidator(new XmlValidator { Mode = XmlValidationMode.Dtd, DtdPath = folder });
+		var directory = System.IO.Directory.GetCurrentDirectory();
+
+		var document = new CodeDocument("<!DOCTYPE shelf SYSTEM \"shelf.dtd\">\n<shelf><vol>a</vol><box/></shelf>") { Language = language };
+		Assert.Equal(new[] { "The element 'shelf' has invalid child element 'box'. List of possible elements expected: 'vol'.", "The 'box' element is not declared." },
+			((IXmlParseData)document.ParseData).Errors.Select(e => e.Description));
+		Assert.Equal(directory, System.IO.Directory.GetCurrentDirectory());
+		System.IO.Directory.Delete(folder, true);
+	}
 }

@@ -105,6 +105,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 			case XmlValidationMode.Dtd:
 			case XmlValidationMode.SchemaWithDtd:
 				readerSettings.DtdProcessing = DtdProcessing.Parse;
+				readerSettings.XmlResolver = new XmlUrlResolver();
 				break;
 			}
 			return readerSettings;
