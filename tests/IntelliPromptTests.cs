@@ -204,7 +204,7 @@ public class IntelliPromptTests
 		Assert.Contains(">Element</color></b><offset x='5'/>circle</offset>", content);
 		Assert.Contains(">Namespace</color></b><offset x='5'/>urn:t</offset>", content);
 		Assert.Contains("Ancestor Element Hierarchy</b></offset><offset x='4'/><b><color web='#800000'>root</color>", content);
-		session.Close(false);
+		editor.IntelliPrompt.Sessions.Clear();
 
 		Assert.True(view.RequestQuickInfoSession(3));
 		Assert.Contains("The root.", (string)editor.IntelliPrompt.Sessions.OfType<QuickInfoSession>().Single().Content);

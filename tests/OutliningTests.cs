@@ -44,7 +44,7 @@ public class OutliningTests
 	{
 		return symbols.Select(s => {
 			var html = (string)s.ContentProvider.GetContent();
-			return s.HierarchyLevel + ":" + html.Substring(html.LastIndexOf('>') + 1) + "@" + s.NavigationSnapshotOffset + " " + s.SnapshotRange.StartOffset + "-" + s.SnapshotRange.EndOffset;
+			return s.HierarchyLevel + ":" + html.Substring(html.LastIndexOf('>') + 1) + "@" + s.NavigationSnapshotOffset?.Offset + " " + s.SnapshotRange.StartOffset + "-" + s.SnapshotRange.EndOffset;
 		}).ToArray();
 	}
 

@@ -13,6 +13,5 @@ namespace QuaneniaSoftware.UI.WinForms.Drawing
 		public string ToWebColor() { return "#" + Color.R.ToString("X2") + Color.G.ToString("X2") + Color.B.ToString("X2"); }
 
 		public static implicit operator UIColor(Color color) { return new UIColor(color); }
-		public override string ToString() { return ToWebColor(); }
 	}
 }

@@ -17,9 +17,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 	public interface IIntelliPromptSession
 	{
 		IntelliPromptSessionTypes SessionType { get; }
-		IEditorView View { get; }
-		bool IsOpen { get; }
-		void Close(bool cancelled);
 	}
 
 	public class IntelliPromptSessionCollection : Collection<IIntelliPromptSession>
@@ -34,7 +31,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 
 	public interface IImageSourceProvider
 	{
-		object GetImageSource();
 	}
 
 	public enum CommonImageKind
@@ -64,11 +60,7 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 	public interface ICompletionItem
 	{
 		string Text { get; }
-		IImageSourceProvider ImageSourceProvider { get; }
-		IContentProvider ContentProvider { get; }
 		string AutoCompletePreText { get; }
-		string Description { get; }
-		object Tag { get; }
 	}
 
 	public class CompletionSelection
@@ -85,11 +77,7 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 
 	public interface ICompletionSession : IIntelliPromptSession
 	{
-		IList<ICompletionItem> Items { get; }
-		CompletionSelection Selection { get; set; }
 		void SortItems();
-		void Commit();
-		void Cancel();
 	}
 
 	public interface ICompletionProvider
@@ -99,8 +87,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 
 	public interface IQuickInfoSession : IIntelliPromptSession
 	{
-		object Context { get; set; }
-		object Content { get; set; }
 	}
 
 	public interface IQuickInfoProvider
@@ -154,11 +140,7 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Imple
 
 	public class CommonImageSourceProvider : IImageSourceProvider
 	{
-		public CommonImageSourceProvider(CommonImageKind kind) { Kind = kind; }
-
-		public CommonImageKind Kind { get; }
-
-		public object GetImageSource() { return Kind; }
+		public CommonImageSourceProvider(CommonImageKind kind) { }
 	}
 
 	/// <summary>Content written as an HTML snippet.</summary>
@@ -200,20 +182,11 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Imple
 		public CompletionItem(string text, IImageSourceProvider imageSourceProvider, IContentProvider contentProvider = null, string insertText = null, string fullDescription = null, object tag = null)
 		{
 			Text = text;
-			ImageSourceProvider = imageSourceProvider;
-			ContentProvider = contentProvider;
 			AutoCompletePreText = insertText ?? text;
-			Description = fullDescription;
-			Tag = tag;
 		}
 
 		public string Text { get; }
-		public IImageSourceProvider ImageSourceProvider { get; }
-		public IContentProvider ContentProvider { get; }
 		public string AutoCompletePreText { get; }
-		public string Description { get; }
-		public object Tag { get; }
-		public override string ToString() { return Text; }
 	}
 
 	public class CompletionItemCollection : List<ICompletionItem>
@@ -244,7 +217,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Imple
 		public CompletionMatchOptions MatchOptions { get; set; }
 		public ICollection<char> AllowedCharacters { get; } = new HashSet<char>();
 		public CompletionItemCollection Items { get; } = new CompletionItemCollection();
-		IList<ICompletionItem> ICompletionSession.Items => Items;
 		public CompletionSelection Selection { get; set; }
 
 		/// <summary>The range of text the session replaces when it commits.</summary>
@@ -336,26 +308,14 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Imple
 	public class QuickInfoSession : IQuickInfoSession
 	{
 		public IntelliPromptSessionTypes SessionType => IntelliPromptSessionTypes.QuickInfo;
-		public IEditorView View { get; private set; }
-		public bool IsOpen { get; private set; }
 		public object Context { get; set; }
 		public object Content { get; set; }
 		public TextRange TextRange { get; private set; }
 
 		public void Open(IEditorView view, TextRange textRange)
 		{
-			View = view ?? throw new ArgumentNullException(nameof(view));
 			TextRange = textRange;
-			IsOpen = true;
 			view.SyntaxEditor.IntelliPrompt.Sessions.Add(this);
-		}
-
-		public void Close(bool cancelled)
-		{
-			if (!IsOpen)
-				return;
-			IsOpen = false;
-			View.SyntaxEditor.IntelliPrompt.Sessions.Remove(this);
 		}
 	}
 
@@ -365,7 +325,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.Imple
 		public TextSnapshotOffset? NavigationSnapshotOffset { get; set; }
 		public TextSnapshotRange SnapshotRange { get; set; }
 		public IContentProvider ContentProvider { get; set; }
-		public override string ToString() { return (ContentProvider?.GetContent() as string) ?? base.ToString(); }
 	}
 
 	public class NavigableSymbolSet : INavigableSymbolSet

@@ -20,7 +20,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.Outlining
 
 	public interface IOutliningSource
 	{
-		ITextSnapshot Snapshot { get; }
 		IEnumerable<IOutliningNode> GetNodes();
 	}
 
@@ -59,7 +58,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.Outlining.Implement
 		public TextSnapshotRange SnapshotRange { get; }
 		public OutliningNodeDefinition Definition { get; }
 		public object CollapsedContent => Definition.GetCollapsedContent(this);
-		public override string ToString() { return SnapshotRange.ToString(); }
 	}
 
 	/// <summary>An outlining source made of the ranges added to it.</summary>

@@ -31,19 +31,10 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 		/// <summary>The text typed by the user, or <see langword="null"/> when the change was not typing.</summary>
 		public string TypedText { get; }
 		public ITextSnapshot OldSnapshot => TextChange.OldSnapshot;
-		public ITextSnapshot NewSnapshot => TextChange.NewSnapshot;
 	}
 
 	public class EditorSnapshotChangingEventArgs : EventArgs
 	{
-		public EditorSnapshotChangingEventArgs(TextChangeTypes type, string typedText)
-		{
-			Type = type;
-			TypedText = typedText;
-		}
-
-		public TextChangeTypes Type { get; }
-		public string TypedText { get; }
 	}
 
 	public class TextCompositionEventArgs : EventArgs
@@ -64,10 +55,7 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 	{
 		int StartOffset { get; }
 		int EndOffset { get; }
-		TextSnapshotOffset StartSnapshotOffset { get; }
 		TextSnapshotOffset EndSnapshotOffset { get; }
-		TextSnapshotRange SnapshotRange { get; }
-		ITextPositionRangeCollection GetPositionRanges();
 	}
 
 	public interface IEditorViewScroller
@@ -78,7 +66,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 	public interface IEditorViewIntelliPrompt
 	{
 		bool RequestCompletionSession();
-		bool RequestQuickInfoSession(int offset);
 	}
 
 	public interface IEditorView : ITextView
@@ -90,8 +77,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 		Color DefaultBackgroundColor { get; }
 		/// <summary>Returns a reader at the caret.</summary>
 		ITextSnapshotReader GetReader();
-		/// <summary>Inserts text before and after the selection; the caret ends up after the text before it.</summary>
-		void InsertSurroundingText(string pretext, string posttext);
 	}
 
 	public class SyntaxEditorIntelliPrompt
@@ -102,8 +87,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 	public class SyntaxEditor
 	{
 		private CodeDocument document;
-
-		public SyntaxEditor() : this(new CodeDocument()) { }
 
 		public SyntaxEditor(CodeDocument document)
 		{
@@ -167,10 +150,8 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 		/// <summary>The text being typed while its change is applied.</summary>
 		internal string TypedText { get; private set; }
 
-		public int CaretOffset => caret;
 		public int StartOffset => Math.Min(anchor, caret);
 		public int EndOffset => Math.Max(anchor, caret);
-		public TextSnapshotOffset StartSnapshotOffset => new TextSnapshotOffset(CurrentSnapshot, StartOffset);
 		public TextSnapshotOffset EndSnapshotOffset => new TextSnapshotOffset(CurrentSnapshot, EndOffset);
 		public TextSnapshotRange SnapshotRange => new TextSnapshotRange(CurrentSnapshot, StartOffset, EndOffset);
 
@@ -211,7 +192,7 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 				if (input.Handled)
 					return;
 			}
-			SyntaxEditor.NotifyChanging(new EditorSnapshotChangingEventArgs(TextChangeTypes.Typing, text));
+			SyntaxEditor.NotifyChanging(new EditorSnapshotChangingEventArgs());
 			TypedText = text;
 			try {
 				ReplaceRange(TextChangeTypes.Typing, new TextRange(StartOffset, EndOffset), text);
@@ -232,7 +213,7 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 				return;
 			}
 			var document = SyntaxEditor.Document;
-			SyntaxEditor.NotifyChanging(new EditorSnapshotChangingEventArgs(TextChangeTypes.Enter, null));
+			SyntaxEditor.NotifyChanging(new EditorSnapshotChangingEventArgs());
 			string lineBreak = "\r\n";
 			string indent = string.Empty;
 			var indentProvider = document.Language?.GetService<IIndentProvider>();
@@ -243,12 +224,10 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor
 				var broken = new CodeDocument(snapshot.Text.Substring(0, StartOffset) + lineBreak + snapshot.Text.Substring(EndOffset)) { TabSize = document.TabSize, Language = document.Language };
 				indent = StringHelper.GetIndentText(document.AutoConvertTabsToSpaces, document.TabSize, indentProvider.GetIndentAmount(new TextSnapshotOffset(broken.CurrentSnapshot, StartOffset + lineBreak.Length), defaultAmount));
 			}
-			else if (indentProvider != null && indentProvider.Mode == IndentMode.Block) {
-				indent = StringHelper.GetIndentText(document.AutoConvertTabsToSpaces, document.TabSize, defaultAmount);
-			}
 			ReplaceRange(TextChangeTypes.Enter, new TextRange(StartOffset, EndOffset), lineBreak + indent);
 		}
 
+		/// <summary>Inserts text before and after the selection; the caret ends up after the text before it.</summary>
 		public void InsertSurroundingText(string pretext, string posttext)
 		{
 			pretext = pretext ?? string.Empty;

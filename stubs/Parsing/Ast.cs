@@ -66,7 +66,6 @@ namespace QuaneniaSoftware.Text.Lexing.Implementation
 		public TextPosition EndPosition { get; }
 		public TextPositionRange PositionRange => new TextPositionRange(StartPosition, EndPosition);
 		public IClassificationType ClassificationType { get; }
-		public override string ToString() { return Id + "@" + TextRange; }
 	}
 
 	public abstract class LexicalStateIdProviderBase
@@ -104,21 +103,17 @@ namespace QuaneniaSoftware.Text.Parsing
 
 	public enum ParseErrorLevel
 	{
-		Information,
-		Warning,
 		Error,
 	}
 
 	public interface IParseError
 	{
-		ParseErrorLevel Level { get; }
 		string Description { get; }
 		TextPositionRange PositionRange { get; }
 	}
 
 	public interface IParseRequest
 	{
-		string ParseHashKey { get; }
 		ITextBufferReader TextBufferReader { get; }
 		ISyntaxLanguage Language { get; }
 		ITextSnapshot Snapshot { get; }
@@ -128,13 +123,11 @@ namespace QuaneniaSoftware.Text.Parsing
 	{
 		public ParseRequest(string parseHashKey, ITextBufferReader textBufferReader, ISyntaxLanguage language, ITextSnapshot snapshot)
 		{
-			ParseHashKey = parseHashKey;
 			TextBufferReader = textBufferReader;
 			Language = language;
 			Snapshot = snapshot;
 		}
 
-		public string ParseHashKey { get; }
 		public ITextBufferReader TextBufferReader { get; }
 		public ISyntaxLanguage Language { get; }
 		public ITextSnapshot Snapshot { get; }
@@ -161,15 +154,12 @@ namespace QuaneniaSoftware.Text.Parsing.Implementation
 	{
 		public ParseError(ParseErrorLevel level, string description, TextPositionRange positionRange)
 		{
-			Level = level;
 			Description = description;
 			PositionRange = positionRange;
 		}
 
-		public ParseErrorLevel Level { get; }
 		public string Description { get; }
 		public TextPositionRange PositionRange { get; }
-		public override string ToString() { return PositionRange + " " + Description; }
 	}
 
 	public interface IParseRequestDispatcher
@@ -215,7 +205,6 @@ namespace QuaneniaSoftware.Text.Parsing.Implementation
 			return result;
 		}
 
-		public override string ToString() { return GetType().Name + (StartOffset.HasValue ? "[" + StartOffset + "-" + EndOffset + ")" : string.Empty); }
 	}
 
 	/// <summary>A node of the parsing framework's own: a matched token, or a labelled group of matches.</summary>

@@ -14,7 +14,6 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser
 		IToken LookAheadToken { get; }
 		/// <summary>The offset of the look-ahead token.</summary>
 		int Offset { get; }
-		bool IsAtEnd { get; }
 		/// <summary>Returns the look-ahead token <paramref name="count"/> tokens on (1 is <see cref="LookAheadToken"/>).</summary>
 		IToken GetLookAheadToken(int count);
 		bool Advance();
@@ -143,7 +142,6 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 
 		public string Label { get; set; }
 		public IAstNode Node { get; }
-		public override string ToString() { return Label + ":" + Node; }
 	}
 
 	public class AstNodeBuilder : IAstNodeBuilder
@@ -195,8 +193,6 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 		public Term Optional() { return new QuantifierTerm(this, 0, 1); }
 
 		public Term ZeroOrMore() { return new QuantifierTerm(this, 0, int.MaxValue); }
-
-		public Term OneOrMore() { return new QuantifierTerm(this, 1, int.MaxValue); }
 
 		/// <summary>Runs the action after this item has matched.</summary>
 		public Term OnComplete(Action<IParserState> action) { return Decorate(d => d.CompleteActions.Add(action)); }
@@ -269,7 +265,6 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 		protected override bool ComputeNullable(HashSet<Term> visiting) { return false; }
 		protected override void AddFirst(HashSet<int> set, HashSet<Term> visiting) { set.Add(Id); }
 		internal override void Parse(LLParserEngine engine) { engine.Match(this); }
-		public override string ToString() { return Key; }
 	}
 
 	public class NonTerminal : Term
@@ -285,17 +280,15 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 		public string Key { get; }
 		public Func<IAstNode> CreateNode { get; }
 		public Term Production { get; set; }
-		public string ErrorAlias { get; set; }
 		/// <summary>Runs when the non-terminal starts, after its node is created.</summary>
 		public Action<IParserState> InitializeAction { get; set; }
 		/// <summary>Run in order when the production has been parsed, while its matches are current.</summary>
 		public IList<Action<IParserState>> CompleteActions { get; } = new List<Action<IParserState>>();
 
-		internal override string ExpectedText => ErrorAlias ?? Key;
+		internal override string ExpectedText => Key;
 		protected override bool ComputeNullable(HashSet<Term> visiting) { return Production.IsNullable(visiting); }
 		protected override void AddFirst(HashSet<int> set, HashSet<Term> visiting) { set.UnionWith(Production.First(visiting)); }
 		internal override void Parse(LLParserEngine engine) { engine.Parse(this); }
-		public override string ToString() { return Key; }
 	}
 
 	/// <summary>Matches nothing; used for an alternative that only runs actions.</summary>
@@ -545,9 +538,8 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 	/// <summary>A grammar: its root non-terminal.</summary>
 	public abstract class Grammar
 	{
-		protected Grammar(string key) { Key = key; }
+		protected Grammar(string key) { }
 
-		public string Key { get; }
 		public NonTerminal Root { get; protected set; }
 		/// <summary>An item that matches nothing, for alternatives that only run actions.</summary>
 		public static Term Empty => new EmptyTerm();

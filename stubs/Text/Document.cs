@@ -40,6 +40,7 @@ namespace QuaneniaSoftware.Text.Implementation
 			get { return language; }
 			set {
 				language = value;
+				currentSnapshot.ClearTokens();
 				Parse();
 			}
 		}
@@ -186,6 +187,9 @@ namespace QuaneniaSoftware.Text.Implementation
 			}
 		}
 
+		/// <summary>Drops the tokens, so that the next read lexes with the document's language as it is then.</summary>
+		internal void ClearTokens() { tokens = null; }
+
 		public string GetSubstring(TextRange range) { return text.Substring(range.FirstOffset, range.AbsoluteLength); }
 
 		public ITextSnapshotReader GetReader(int offset) { return new TextSnapshotReader(this, offset); }
@@ -213,7 +217,6 @@ namespace QuaneniaSoftware.Text.Implementation
 			return Math.Min(line.StartOffset + Math.Max(0, position.Character), line.EndOffset);
 		}
 
-		public override string ToString() { return text; }
 	}
 
 	public class TextSnapshotLine : ITextSnapshotLine
@@ -231,7 +234,6 @@ namespace QuaneniaSoftware.Text.Implementation
 		public int StartOffset { get; }
 		public int EndOffset { get; }
 		public int Length => EndOffset - StartOffset;
-		public string Text => Snapshot.GetSubstring(new TextRange(StartOffset, EndOffset));
 
 		public int FirstNonWhitespaceCharacterOffset {
 			get {
@@ -379,14 +381,6 @@ namespace QuaneniaSoftware.Text.Implementation
 		public char PeekCharacter() { return (offset < snapshot.Length) ? snapshot[offset] : '\0'; }
 
 		public char PeekCharacterReverse() { return (offset > 0) ? snapshot[offset - 1] : '\0'; }
-
-		public char ReadCharacter()
-		{
-			if (offset >= snapshot.Length)
-				return '\0';
-			Offset = offset + 1;
-			return snapshot[offset - 1];
-		}
 
 		public char ReadCharacterReverse()
 		{

@@ -9,13 +9,10 @@ namespace QuaneniaSoftware.Text
 	public interface ITextDocument
 	{
 		ITextSnapshot CurrentSnapshot { get; }
-		bool IsReadOnly { get; set; }
 		int TabSize { get; set; }
-		bool AutoConvertTabsToSpaces { get; set; }
 		ITextChange InsertText(TextChangeTypes type, int offset, string text);
 		ITextChange InsertText(TextChangeTypes type, int offset, string text, ITextChangeOptions options);
 		ITextChange ReplaceText(TextChangeTypes type, TextRange range, string text, ITextChangeOptions options);
-		void SetText(string text);
 	}
 
 	public interface ICodeDocument : ITextDocument
@@ -27,7 +24,6 @@ namespace QuaneniaSoftware.Text
 	public interface ITextSnapshot
 	{
 		ITextDocument Document { get; }
-		int Version { get; }
 		int Length { get; }
 		char this[int offset] { get; }
 		string Text { get; }
@@ -41,13 +37,11 @@ namespace QuaneniaSoftware.Text
 
 	public interface ITextSnapshotLine
 	{
-		ITextSnapshot Snapshot { get; }
 		int Index { get; }
 		int StartOffset { get; }
 		/// <summary>The offset just past the line's text, before its line terminator.</summary>
 		int EndOffset { get; }
 		int Length { get; }
-		string Text { get; }
 		int IndentAmount { get; }
 		int FirstNonWhitespaceCharacterOffset { get; }
 	}
@@ -57,7 +51,6 @@ namespace QuaneniaSoftware.Text
 	{
 		int Offset { get; set; }
 		int Length { get; }
-		bool IsAtEnd { get; }
 		TextPosition Position { get; }
 		/// <summary>The position of the buffer's first character in the document it was taken from.</summary>
 		TextPosition PositionDelta { get; }
@@ -85,7 +78,6 @@ namespace QuaneniaSoftware.Text
 		string TokenText { get; }
 		char PeekCharacter();
 		char PeekCharacterReverse();
-		char ReadCharacter();
 		char ReadCharacterReverse();
 		IToken PeekToken();
 		IToken PeekTokenReverse();
@@ -148,13 +140,11 @@ namespace QuaneniaSoftware.Text
 	public interface IClassificationType
 	{
 		string Key { get; }
-		string Description { get; }
 	}
 
 	/// <summary>A language: a registry of the services it offers.</summary>
 	public interface ISyntaxLanguage
 	{
-		string Key { get; }
 		T GetService<T>() where T : class;
 		IEnumerable<T> GetServices<T>() where T : class;
 		void RegisterService<T>(T service) where T : class;

@@ -11,9 +11,7 @@ namespace QuaneniaSoftware.Text.Implementation
 	{
 		private readonly Dictionary<Type, object> services = new Dictionary<Type, object>();
 
-		public SyntaxLanguage(string key) { Key = key; }
-
-		public string Key { get; }
+		public SyntaxLanguage(string key) { }
 
 		public T GetService<T>() where T : class
 		{
@@ -39,15 +37,9 @@ namespace QuaneniaSoftware.Text.Implementation
 
 	public class ClassificationType : IClassificationType
 	{
-		public ClassificationType(string key, string description)
-		{
-			Key = key;
-			Description = description;
-		}
+		public ClassificationType(string key, string description) { Key = key; }
 
 		public string Key { get; }
-		public string Description { get; }
-		public override string ToString() { return Key; }
 	}
 
 	/// <summary>Comments ranges by wrapping them in start and end delimiters.</summary>

@@ -22,12 +22,9 @@ namespace QuaneniaSoftware.Text
 		public int AbsoluteLength => Math.Abs(Length);
 		public int FirstOffset => Math.Min(StartOffset, EndOffset);
 		public int LastOffset => Math.Max(StartOffset, EndOffset);
-		public bool IsZeroLength => StartOffset == EndOffset;
 		public TextRange NormalizedTextRange => new TextRange(FirstOffset, LastOffset);
 
 		public static TextRange FromSpan(int offset, int length) { return new TextRange(offset, offset + length); }
-
-		public bool Contains(int offset) { return (offset >= FirstOffset) && (offset <= LastOffset); }
 
 		public bool Contains(TextRange range) { return (range.FirstOffset >= FirstOffset) && (range.LastOffset <= LastOffset); }
 
@@ -36,14 +33,12 @@ namespace QuaneniaSoftware.Text
 		public override int GetHashCode() { return HashCode.Combine(StartOffset, EndOffset); }
 		public static bool operator ==(TextRange a, TextRange b) { return a.Equals(b); }
 		public static bool operator !=(TextRange a, TextRange b) { return !a.Equals(b); }
-		public override string ToString() { return "[" + StartOffset + "-" + EndOffset + ")"; }
 	}
 
 	/// <summary>A zero-based line and character position.</summary>
 	public struct TextPosition : IEquatable<TextPosition>
 	{
 		public static readonly TextPosition Zero = new TextPosition(0, 0);
-		public static readonly TextPosition Empty = new TextPosition(-1, -1, false);
 
 		public TextPosition(int line, int character) : this(line, character, true) { }
 
@@ -64,11 +59,10 @@ namespace QuaneniaSoftware.Text
 		public override int GetHashCode() { return HashCode.Combine(Line, Character); }
 		public static bool operator ==(TextPosition a, TextPosition b) { return a.Equals(b); }
 		public static bool operator !=(TextPosition a, TextPosition b) { return !a.Equals(b); }
-		public override string ToString() { return "(" + Line + "," + Character + ")"; }
 	}
 
 	/// <summary>A range of positions.</summary>
-	public struct TextPositionRange : IEquatable<TextPositionRange>
+	public struct TextPositionRange
 	{
 		public TextPositionRange(TextPosition position) : this(position, position) { }
 
@@ -91,13 +85,6 @@ namespace QuaneniaSoftware.Text
 				range = new TextPositionRange(range.EndPosition, range.StartPosition);
 			return new TextPositionRangeCollection(new[] { range });
 		}
-
-		public bool Equals(TextPositionRange other) { return StartPosition == other.StartPosition && EndPosition == other.EndPosition; }
-		public override bool Equals(object obj) { return obj is TextPositionRange r && Equals(r); }
-		public override int GetHashCode() { return HashCode.Combine(StartPosition, EndPosition); }
-		public static bool operator ==(TextPositionRange a, TextPositionRange b) { return a.Equals(b); }
-		public static bool operator !=(TextPositionRange a, TextPositionRange b) { return !a.Equals(b); }
-		public override string ToString() { return StartPosition + "-" + EndPosition; }
 	}
 
 	public interface ITextPositionRangeCollection : IReadOnlyList<TextPositionRange>
@@ -130,7 +117,7 @@ namespace QuaneniaSoftware.Text
 	}
 
 	/// <summary>An offset within a snapshot.</summary>
-	public struct TextSnapshotOffset : IEquatable<TextSnapshotOffset>
+	public struct TextSnapshotOffset
 	{
 		public TextSnapshotOffset(ITextSnapshot snapshot, int offset)
 		{
@@ -141,7 +128,6 @@ namespace QuaneniaSoftware.Text
 		public ITextSnapshot Snapshot { get; }
 		public int Offset { get; }
 		public bool IsDeleted => (Snapshot == null) || (Offset < 0) || (Offset > Snapshot.Length);
-		public TextPosition Position => Snapshot.OffsetToPosition(Offset);
 
 		public TextSnapshotOffset TranslateTo(ITextSnapshot snapshot, TextOffsetTrackingMode trackingMode)
 		{
@@ -150,12 +136,7 @@ namespace QuaneniaSoftware.Text
 
 		public static explicit operator int(TextSnapshotOffset snapshotOffset) { return snapshotOffset.Offset; }
 
-		public bool Equals(TextSnapshotOffset other) { return ReferenceEquals(Snapshot, other.Snapshot) && Offset == other.Offset; }
-		public override bool Equals(object obj) { return obj is TextSnapshotOffset o && Equals(o); }
 		public override int GetHashCode() { return HashCode.Combine(Snapshot, Offset); }
-		public static bool operator ==(TextSnapshotOffset a, TextSnapshotOffset b) { return a.Equals(b); }
-		public static bool operator !=(TextSnapshotOffset a, TextSnapshotOffset b) { return !a.Equals(b); }
-		public override string ToString() { return Offset.ToString(); }
 	}
 
 	/// <summary>A range within a snapshot.</summary>
@@ -177,13 +158,10 @@ namespace QuaneniaSoftware.Text
 		public TextRange TextRange { get; }
 		public int StartOffset => TextRange.StartOffset;
 		public int EndOffset => TextRange.EndOffset;
-		public int Length => TextRange.Length;
-		public int AbsoluteLength => TextRange.AbsoluteLength;
-		public bool IsZeroLength => TextRange.IsZeroLength;
+public int AbsoluteLength => TextRange.AbsoluteLength;
 		public bool IsDeleted => (Snapshot == null) || (TextRange.FirstOffset < 0) || (TextRange.LastOffset > Snapshot.Length);
 		public string Text => IsDeleted ? null : Snapshot.GetSubstring(TextRange.NormalizedTextRange);
 		public ITextSnapshotLine StartLine => Snapshot.Lines[Snapshot.OffsetToPosition(StartOffset).Line];
-		public ITextSnapshotLine EndLine => Snapshot.Lines[Snapshot.OffsetToPosition(EndOffset).Line];
 
 		public TextSnapshotRange TranslateTo(ITextSnapshot snapshot, TextRangeTrackingModes trackingModes)
 		{
@@ -199,7 +177,6 @@ namespace QuaneniaSoftware.Text
 		public override int GetHashCode() { return HashCode.Combine(Snapshot, TextRange); }
 		public static bool operator ==(TextSnapshotRange a, TextSnapshotRange b) { return a.Equals(b); }
 		public static bool operator !=(TextSnapshotRange a, TextSnapshotRange b) { return !a.Equals(b); }
-		public override string ToString() { return TextRange.ToString(); }
 	}
 
 	/// <summary>Moves offsets between snapshots of one document through the changes between them.</summary>
