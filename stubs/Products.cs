@@ -6,7 +6,7 @@ namespace QuaneniaSoftware.Products
 	using System.Globalization;
 	using System.Resources;
 
-	public enum AssemblyLicenseType { None = 0 }
+	public enum AssemblyLicenseType { }
 
 	public enum AssemblyPlatform { WinForms }
 

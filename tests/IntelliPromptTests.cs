@@ -56,12 +56,13 @@ public class IntelliPromptTests
 	{
 		var editor = Open(text, withSchema);
 		var context = new XmlContextFactory().CreateContext(editor.ActiveView.Selection.EndSnapshotOffset);
-		Func<IXmlElementContext, string> element = e => e.QualifiedName + (e.SchemaElement != null ? "*" : string.Empty);
+		Func<string, string, string> name = (ns, local) => (string.IsNullOrEmpty(ns) ? string.Empty : ns + ":") + local;
+		Func<IXmlElementContext, string> element = e => name(e.Namespace, e.Name) + (e.SchemaElement != null ? "*" : string.Empty);
 		return string.Join(" ", new[] {
 			context.Type + " [" + context.InitializationSnapshotRange.Value.Text + "]",
 			string.Join("/", context.ElementHierarchy?.Select(element) ?? new string[0]),
 			(context.TargetElement != null) ? "<" + element(context.TargetElement) : null,
-			(context.TargetAttribute != null) ? "@" + context.TargetAttribute.QualifiedName + (context.TargetAttribute.SchemaAttribute != null ? "*" : string.Empty) : null,
+			(context.TargetAttribute != null) ? "@" + name(context.TargetAttribute.Namespace, context.TargetAttribute.Name) + (context.TargetAttribute.SchemaAttribute != null ? "*" : string.Empty) : null,
 		}.Where(part => !string.IsNullOrEmpty(part)));
 	}
 

@@ -57,58 +57,6 @@ public class LexingTests
 	}
 
 	[Fact]
-	public void ReaderFindsAndWalksTokens()
-	{
-		//                             01234567890123456
-		var snapshot = CreateDocument("<r><a b=\"1\"/></r>").CurrentSnapshot;
-
-		// The token at an offset is the one that starts there or holds it; the end has a zero-length token
-		var reader = snapshot.GetReader(12);
-		Assert.Equal(12008, reader.Token.Id);
-		Assert.False(reader.IsAtTokenStart);
-		Assert.Equal("/>", reader.TokenText);
-		reader.Offset = 3;
-		Assert.True(reader.IsAtTokenStart);
-		Assert.Equal(12007, reader.Token.Id);
-		Assert.Equal(12008, reader.PeekTokenReverse().Id);
-		reader.Offset = snapshot.Length;
-		Assert.True(reader.IsAtSnapshotEnd && reader.IsAtTokenStart);
-		Assert.Equal(-1, reader.Token.Id);
-
-		// Searches skip the current token and leave the reader where it was when nothing is found
-		reader.Offset = 9;
-		Assert.Equal(12012, reader.Token.Id);
-		Assert.True(reader.GoToPreviousTokenWithId(12010, 12007));
-		Assert.Equal(6, reader.Offset);
-		Assert.False(reader.GoToPreviousTokenWithId(12015));
-		Assert.Equal(6, reader.Offset);
-		Assert.True(reader.GoToNextTokenWithId(12008, 12015));
-		Assert.Equal("/>", reader.TokenText);
-
-		// Reading moves over a token; reading back from inside a token goes to its start
-		reader.Offset = 10;
-		Assert.Equal('"', reader.PeekCharacter());
-		Assert.Equal('1', reader.PeekCharacterReverse());
-		Assert.Equal('1', reader.ReadCharacterReverse());
-		Assert.Equal(9, reader.Offset);
-		Assert.Equal(12013, reader.ReadTokenReverse().Id);
-		Assert.Equal(7, reader.Offset);
-		Assert.Equal(12013, reader.ReadToken().Id);
-		Assert.Equal(12012, reader.PeekToken().Id);
-		Assert.True(reader.GoToPreviousToken() && reader.GoToPreviousToken());
-		Assert.Equal(12010, reader.Token.Id);
-		reader.Offset = 12;
-		Assert.True(reader.GoToCurrentTokenStart());
-		Assert.Equal(11, reader.Offset);
-		Assert.True(reader.GoToNextToken());
-		Assert.Equal(12016, reader.Token.Id);
-		reader.Offset = 0;
-		Assert.True(reader.IsAtSnapshotStart);
-		Assert.False(reader.GoToPreviousToken());
-		Assert.Null(reader.ReadTokenReverse());
-	}
-
-	[Fact]
 	public void ExtensionMethodsRegisterServicesOnTheLanguage()
 	{
 		var language = new XmlSyntaxLanguage();

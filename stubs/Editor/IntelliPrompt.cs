@@ -44,7 +44,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 
 	public enum CompletionSelectionState
 	{
-		None,
 		Partial,
 		Selected,
 	}
@@ -52,7 +51,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt
 	[Flags]
 	public enum CompletionMatchOptions
 	{
-		None = 0,
 		/// <summary>Typed text matches an item's text ignoring case.</summary>
 		MatchCasingPartially = 1,
 	}

@@ -7,7 +7,6 @@ namespace QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.Outlining
 
 	public enum AutomaticOutliningUpdateTrigger
 	{
-		TextChanged,
 		ParseDataChanged,
 	}
 

@@ -153,8 +153,6 @@ namespace QuaneniaSoftware.Text
 
 	public enum IndentMode
 	{
-		None,
-		Block,
 		Smart,
 	}
 

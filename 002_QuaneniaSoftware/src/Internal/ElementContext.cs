@@ -59,50 +59,55 @@ namespace QuaneniaSoftware.Internal
 			}
 		}
 
-		public IDictionary<XmlQualifiedName, IXmlAttributeContext> Attributes
-		{
-			get { return attributes; }
+		public IDictionary<XmlQualifiedName, IXmlAttributeContext> Attributes {
+			get {
+				return attributes;
+			}
 		}
 
-		public TextSnapshotRange? EndTagSnapshotRange
-		{
-			get { return endTagSnapshotRange; }
+		public TextSnapshotRange? EndTagSnapshotRange {
+			get {
+				return endTagSnapshotRange;
+			}
 		}
 
-		public string Name
-		{
-			get { return name; }
+		public string Name {
+			get {
+				return name;
+			}
 		}
 
-		public string Namespace
-		{
-			get { return qualifiedName.Namespace; }
+		public string Namespace {
+			get {
+				return qualifiedName.Namespace;
+			}
 		}
 
-		public string NamespacePrefix
-		{
-			get { return namespacePrefix; }
+		public string NamespacePrefix {
+			get {
+				return namespacePrefix;
+			}
 		}
 
-		public XmlQualifiedName QualifiedName
-		{
-			get { return qualifiedName; }
+		public XmlQualifiedName QualifiedName {
+			get {
+				return qualifiedName;
+			}
 		}
 
-		public XmlSchemaElement SchemaElement
-		{
-			get { return schemaElement; }
-			internal set { schemaElement = value; }
+		public XmlSchemaElement SchemaElement {
+			get {
+				return schemaElement;
+			}
+			internal set {
+				schemaElement = value;
+			}
 		}
 
-		public TextSnapshotRange StartTagNameSnapshotRange
-		{
-			get { return startTagNameSnapshotRange; }
-		}
-
-		public override string ToString()
-		{
-			return "QName = \"" + qualifiedName + "\"";
+		public TextSnapshotRange StartTagNameSnapshotRange {
+			get {
+				return startTagNameSnapshotRange;
+			}
 		}
 	}
 }

@@ -12,7 +12,6 @@ namespace QuaneniaSoftware.Internal
 	{
 		private IAstNode astNode;
 		private TextSnapshotRange nameRange;
-		private string name;
 		private List<ElementName> attributes = new List<ElementName>();
 		private Dictionary<string, string> namespaceDeclarations = new Dictionary<string, string>();
 		private TextSnapshotRange? endTagRange;
@@ -41,10 +40,9 @@ namespace QuaneniaSoftware.Internal
 			nameRange = value;
 		}
 
-		/// <summary>Sets the element's trimmed name, as the AST gives it; the name range holds the same text.</summary>
+		/// <summary>Takes the element's trimmed name, as the AST gives it; the name range holds the same text, so it is not kept.</summary>
 		public void jIG(string value)
 		{
-			name = value;
 		}
 
 		/// <summary>Returns the names of the element's attributes.</summary>

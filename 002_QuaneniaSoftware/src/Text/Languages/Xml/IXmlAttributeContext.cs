@@ -1,4 +1,3 @@
-using System.Xml;
 using System.Xml.Schema;
 
 namespace QuaneniaSoftware.Text.Languages.Xml
@@ -8,23 +7,14 @@ namespace QuaneniaSoftware.Text.Languages.Xml
 	/// </summary>
 	public interface IXmlAttributeContext
 	{
-		/// <summary>Gets the element the attribute belongs to.</summary>
-		IXmlElementContext Element { get; }
-
 		/// <summary>Gets the local name.</summary>
 		string Name { get; }
-
-		/// <summary>Gets the range of the attribute's name.</summary>
-		TextSnapshotRange NameSnapshotRange { get; }
 
 		/// <summary>Gets the namespace URI.</summary>
 		string Namespace { get; }
 
 		/// <summary>Gets the namespace prefix, or <see langword="null"/> when the name has none.</summary>
 		string NamespacePrefix { get; }
-
-		/// <summary>Gets the qualified name.</summary>
-		XmlQualifiedName QualifiedName { get; }
 
 		/// <summary>Gets the schema attribute that matches the attribute, if any.</summary>
 		XmlSchemaAttribute SchemaAttribute { get; }

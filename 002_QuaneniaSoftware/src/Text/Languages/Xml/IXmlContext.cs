@@ -19,9 +19,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml
 		/// <summary>Gets the schema resolver of the language, if any.</summary>
 		IXmlSchemaResolver SchemaResolver { get; }
 
-		/// <summary>Gets the offset the context was made for.</summary>
-		TextSnapshotOffset SnapshotOffset { get; }
-
 		/// <summary>Gets the attribute the offset is in, if any.</summary>
 		IXmlAttributeContext TargetAttribute { get; }
 

@@ -24,9 +24,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml
 		/// <summary>Gets the namespace prefix, or <see langword="null"/> when the name has none.</summary>
 		string NamespacePrefix { get; }
 
-		/// <summary>Gets the qualified name.</summary>
-		XmlQualifiedName QualifiedName { get; }
-
 		/// <summary>Gets the schema element that matches the element, if any.</summary>
 		XmlSchemaElement SchemaElement { get; }
 
