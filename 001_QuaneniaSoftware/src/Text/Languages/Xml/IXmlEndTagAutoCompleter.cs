@@ -7,7 +7,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml
 	/// </summary>
 	public interface IXmlEndTagAutoCompleter
 	{
-		/// <summary>Completes the tag at the caret of the view.</summary>
+		/// <summary>
+		/// Completes the tag at the caret of the view.
+		/// </summary>
+		/// <param name="view">The <see cref="IEditorView"/> to auto-complete.</param>
 		void AutoComplete(IEditorView view);
 	}
 }

@@ -7,25 +7,39 @@ namespace QuaneniaSoftware.Text.Languages.Xml
 	/// </summary>
 	public interface IXmlContext
 	{
-		/// <summary>Gets the elements that enclose the offset, outermost first.</summary>
+		/// <summary>
+		/// Gets the elements that enclose the offset, outermost first.
+		/// </summary>
 		IList<IXmlElementContext> ElementHierarchy { get; }
 
-		/// <summary>Gets the range that a completion at the offset replaces.</summary>
+		/// <summary>
+		/// Gets the range that a completion at the offset replaces.
+		/// </summary>
 		TextSnapshotRange? InitializationSnapshotRange { get; }
 
-		/// <summary>Gets the namespace declarations in scope, keyed by namespace URI, giving the prefix.</summary>
+		/// <summary>
+		/// Gets the namespace declarations in scope, keyed by namespace URI, giving the prefix.
+		/// </summary>
 		IDictionary<string, string> NamespaceDeclarations { get; }
 
-		/// <summary>Gets the schema resolver of the language, if any.</summary>
+		/// <summary>
+		/// Gets the schema resolver of the language, if any.
+		/// </summary>
 		IXmlSchemaResolver SchemaResolver { get; }
 
-		/// <summary>Gets the attribute the offset is in, if any.</summary>
+		/// <summary>
+		/// Gets the attribute the offset is in, if any.
+		/// </summary>
 		IXmlAttributeContext TargetAttribute { get; }
 
-		/// <summary>Gets the element whose start tag the offset is in, if any.</summary>
+		/// <summary>
+		/// Gets the element whose start tag the offset is in, if any.
+		/// </summary>
 		IXmlElementContext TargetElement { get; }
 
-		/// <summary>Gets the kind of position the offset is at.</summary>
+		/// <summary>
+		/// Gets the kind of position the offset is at.
+		/// </summary>
 		XmlContextType Type { get; }
 	}
 }

@@ -8,7 +8,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml
 	/// </summary>
 	public interface IXmlParseData : ILLParseData
 	{
-		/// <summary>Gets a value indicating whether the document is well-formed.</summary>
+		/// <summary>
+		/// Gets a value indicating whether the document is well-formed.
+		/// </summary>
+		/// <value>
+		/// <see langword="true"/> if the document is well-formed; otherwise, <see langword="false"/>.
+		/// </value>
 		Boolean IsWellFormed { get; }
 	}
 }

@@ -33,56 +33,56 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			: base("Xml") {
 
 			// Terminals
-			var entity = CreateTerminal(XmlTokenId.Entity, "Entity", null);
-			var text = CreateTerminal(XmlTokenId.Text, "Text", null);
-			var whiteSpace = CreateTerminal(XmlTokenId.WhiteSpace, "WhiteSpace", null);
-			var loneEndTagStart = CreateTerminal(XmlTokenId.LoneEndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
-			var loneStartTagStart = CreateTerminal(XmlTokenId.LoneStartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
-			var startTagText = CreateTerminal(XmlTokenId.StartTagText, "StartTagText", SRName.TerminalStartTagTextErrorAlias);
-			var startTagStart = CreateTerminal(XmlTokenId.StartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
-			var startTagEnd = CreateTerminal(XmlTokenId.StartTagEnd, "StartTagEndDelimiter", SRName.TerminalStartTagEndDelimiterErrorAlias);
-			var emptyElementEnd = CreateTerminal(XmlTokenId.EmptyElementEnd, "EmptyElementEnd", null);
-			var startTagName = CreateTerminal(XmlTokenId.StartTagName, "StartTagName", SRName.TerminalStartTagNameErrorAlias);
-			var attributeName = CreateTerminal(XmlTokenId.AttributeName, "StartTagAttributeName", SRName.TerminalStartTagAttributeNameErrorAlias);
-			var attributeValueText = CreateTerminal(XmlTokenId.AttributeValueText, "StartTagAttributeValueText", SRName.TerminalStartTagAttributeValueTextErrorAlias);
-			var attributeValueStart = CreateTerminal(XmlTokenId.AttributeValueStart, "StartTagAttributeValueStartDelimiter", SRName.TerminalStartTagAttributeValueStartDelimiterErrorAlias);
-			var attributeValueEnd = CreateTerminal(XmlTokenId.AttributeValueEnd, "StartTagAttributeValueEndDelimiter", SRName.TerminalStartTagAttributeValueEndDelimiterErrorAlias);
-			var endTagName = CreateTerminal(XmlTokenId.Name, "EndTagText", SRName.TerminalEndTagTextErrorAlias);
-			var endTagStart = CreateTerminal(XmlTokenId.EndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
-			var endTagEnd = CreateTerminal(XmlTokenId.TagEnd, "EndTagEndDelimiter", SRName.TerminalEndTagEndDelimiterErrorAlias);
-			var commentStart = CreateTerminal(XmlTokenId.CommentStart, "CommentStartDelimiter", SRName.TerminalCommentStartDelimiterErrorAlias);
-			var commentText = CreateTerminal(XmlTokenId.CommentText, "CommentText", SRName.TerminalCommentTextErrorAlias);
-			var commentEnd = CreateTerminal(XmlTokenId.CommentEnd, "CommentEndDelimiter", SRName.TerminalCommentEndDelimiterErrorAlias);
-			var piStart = CreateTerminal(XmlTokenId.ProcessingInstructionStart, "PIStartDelimiter", SRName.TerminalPIStartDelimiterErrorAlias);
-			var piText = CreateTerminal(XmlTokenId.ProcessingInstructionText, "PIText", SRName.TerminalPITextErrorAlias);
-			var piEnd = CreateTerminal(XmlTokenId.ProcessingInstructionEnd, "PIEndDelimiter", SRName.TerminalPIEndDelimiterErrorAlias);
-			var declarationStart = CreateTerminal(XmlTokenId.DeclarationStart, "DeclarationStartDelimiter", SRName.TerminalDeclarationStartDelimiterErrorAlias);
-			var declarationText = CreateTerminal(XmlTokenId.DeclarationText, "DeclarationText", SRName.TerminalDeclarationTextErrorAlias);
-			var declarationEnd = CreateTerminal(XmlTokenId.DeclarationEnd, "DeclarationEndDelimiter", SRName.TerminalDeclarationEndDelimiterErrorAlias);
-			var docTypeStart = CreateTerminal(XmlTokenId.DocumentTypeStart, "DocTypeDeclarationStartDelimiter", SRName.TerminalDocTypeDeclarationStartDelimiterErrorAlias);
-			var docTypeText = CreateTerminal(XmlTokenId.DocumentTypeText, "DocTypeDeclarationText", null);
-			var docTypeEnd = CreateTerminal(XmlTokenId.DocumentTypeEnd, "DocTypeDeclarationEndDelimiter", SRName.TerminalDocTypeDeclarationEndDelimiterErrorAlias);
-			var internalSubsetStart = CreateTerminal(XmlTokenId.InternalSubsetStart, "DocTypeDeclarationInternalSubsetStartDelimiter", SRName.TerminalDocTypeDeclarationInternalSubsetStartDelimiterErrorAlias);
-			var internalSubsetText = CreateTerminal(XmlTokenId.InternalSubsetText, "DocTypeDeclarationInternalSubsetText", SRName.TerminalDocTypeDeclarationInternalSubsetTextErrorAlias);
-			var internalSubsetEnd = CreateTerminal(XmlTokenId.InternalSubsetEnd, "DocTypeDeclarationInternalSubsetEndDelimiter", SRName.TerminalDocTypeDeclarationInternalSubsetEndDelimiterErrorAlias);
-			var cDataStart = CreateTerminal(XmlTokenId.CDataStart, "CDataStartDelimiter", SRName.TerminalCDataStartDelimiterErrorAlias);
-			var cDataText = CreateTerminal(XmlTokenId.CDataText, "CDataText", SRName.TerminalCDataTextErrorAlias);
-			var cDataEnd = CreateTerminal(XmlTokenId.CDataEnd, "CDataEndDelimiter", SRName.TerminalCDataEndDelimiterErrorAlias);
+			Terminal entity = CreateTerminal(XmlTokenId.Entity, "Entity", null);
+			Terminal text = CreateTerminal(XmlTokenId.Text, "Text", null);
+			Terminal whiteSpace = CreateTerminal(XmlTokenId.WhiteSpace, "WhiteSpace", null);
+			Terminal loneEndTagStart = CreateTerminal(XmlTokenId.LoneEndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
+			Terminal loneStartTagStart = CreateTerminal(XmlTokenId.LoneStartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
+			Terminal startTagText = CreateTerminal(XmlTokenId.StartTagText, "StartTagText", SRName.TerminalStartTagTextErrorAlias);
+			Terminal startTagStart = CreateTerminal(XmlTokenId.StartTagStart, "StartTagStartDelimiter", SRName.TerminalStartTagStartDelimiterErrorAlias);
+			Terminal startTagEnd = CreateTerminal(XmlTokenId.StartTagEnd, "StartTagEndDelimiter", SRName.TerminalStartTagEndDelimiterErrorAlias);
+			Terminal emptyElementEnd = CreateTerminal(XmlTokenId.EmptyElementEnd, "EmptyElementEnd", null);
+			Terminal startTagName = CreateTerminal(XmlTokenId.StartTagName, "StartTagName", SRName.TerminalStartTagNameErrorAlias);
+			Terminal attributeName = CreateTerminal(XmlTokenId.AttributeName, "StartTagAttributeName", SRName.TerminalStartTagAttributeNameErrorAlias);
+			Terminal attributeValueText = CreateTerminal(XmlTokenId.AttributeValueText, "StartTagAttributeValueText", SRName.TerminalStartTagAttributeValueTextErrorAlias);
+			Terminal attributeValueStart = CreateTerminal(XmlTokenId.AttributeValueStart, "StartTagAttributeValueStartDelimiter", SRName.TerminalStartTagAttributeValueStartDelimiterErrorAlias);
+			Terminal attributeValueEnd = CreateTerminal(XmlTokenId.AttributeValueEnd, "StartTagAttributeValueEndDelimiter", SRName.TerminalStartTagAttributeValueEndDelimiterErrorAlias);
+			Terminal endTagName = CreateTerminal(XmlTokenId.Name, "EndTagText", SRName.TerminalEndTagTextErrorAlias);
+			Terminal endTagStart = CreateTerminal(XmlTokenId.EndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
+			Terminal endTagEnd = CreateTerminal(XmlTokenId.TagEnd, "EndTagEndDelimiter", SRName.TerminalEndTagEndDelimiterErrorAlias);
+			Terminal commentStart = CreateTerminal(XmlTokenId.CommentStart, "CommentStartDelimiter", SRName.TerminalCommentStartDelimiterErrorAlias);
+			Terminal commentText = CreateTerminal(XmlTokenId.CommentText, "CommentText", SRName.TerminalCommentTextErrorAlias);
+			Terminal commentEnd = CreateTerminal(XmlTokenId.CommentEnd, "CommentEndDelimiter", SRName.TerminalCommentEndDelimiterErrorAlias);
+			Terminal piStart = CreateTerminal(XmlTokenId.ProcessingInstructionStart, "PIStartDelimiter", SRName.TerminalPIStartDelimiterErrorAlias);
+			Terminal piText = CreateTerminal(XmlTokenId.ProcessingInstructionText, "PIText", SRName.TerminalPITextErrorAlias);
+			Terminal piEnd = CreateTerminal(XmlTokenId.ProcessingInstructionEnd, "PIEndDelimiter", SRName.TerminalPIEndDelimiterErrorAlias);
+			Terminal declarationStart = CreateTerminal(XmlTokenId.DeclarationStart, "DeclarationStartDelimiter", SRName.TerminalDeclarationStartDelimiterErrorAlias);
+			Terminal declarationText = CreateTerminal(XmlTokenId.DeclarationText, "DeclarationText", SRName.TerminalDeclarationTextErrorAlias);
+			Terminal declarationEnd = CreateTerminal(XmlTokenId.DeclarationEnd, "DeclarationEndDelimiter", SRName.TerminalDeclarationEndDelimiterErrorAlias);
+			Terminal docTypeStart = CreateTerminal(XmlTokenId.DocumentTypeStart, "DocTypeDeclarationStartDelimiter", SRName.TerminalDocTypeDeclarationStartDelimiterErrorAlias);
+			Terminal docTypeText = CreateTerminal(XmlTokenId.DocumentTypeText, "DocTypeDeclarationText", null);
+			Terminal docTypeEnd = CreateTerminal(XmlTokenId.DocumentTypeEnd, "DocTypeDeclarationEndDelimiter", SRName.TerminalDocTypeDeclarationEndDelimiterErrorAlias);
+			Terminal internalSubsetStart = CreateTerminal(XmlTokenId.InternalSubsetStart, "DocTypeDeclarationInternalSubsetStartDelimiter", SRName.TerminalDocTypeDeclarationInternalSubsetStartDelimiterErrorAlias);
+			Terminal internalSubsetText = CreateTerminal(XmlTokenId.InternalSubsetText, "DocTypeDeclarationInternalSubsetText", SRName.TerminalDocTypeDeclarationInternalSubsetTextErrorAlias);
+			Terminal internalSubsetEnd = CreateTerminal(XmlTokenId.InternalSubsetEnd, "DocTypeDeclarationInternalSubsetEndDelimiter", SRName.TerminalDocTypeDeclarationInternalSubsetEndDelimiterErrorAlias);
+			Terminal cDataStart = CreateTerminal(XmlTokenId.CDataStart, "CDataStartDelimiter", SRName.TerminalCDataStartDelimiterErrorAlias);
+			Terminal cDataText = CreateTerminal(XmlTokenId.CDataText, "CDataText", SRName.TerminalCDataTextErrorAlias);
+			Terminal cDataEnd = CreateTerminal(XmlTokenId.CDataEnd, "CDataEndDelimiter", SRName.TerminalCDataEndDelimiterErrorAlias);
 
 			// Non-terminals: those given a node factory build that node, the others hand their matches on
-			var compilationUnit = new NonTerminal("CompilationUnit", () => new CompilationUnit());
-			var element = new NonTerminal("Element", () => new Element());
-			var attribute = new NonTerminal("ElementAttribute", () => new ElementAttribute());
-			var endTag = new NonTerminal("EndTag", () => new EndTag());
-			var unexpectedEndTag = new NonTerminal("UnexpectedEndTag");
-			var comment = new NonTerminal("Comment", () => new Comment());
-			var cDataSection = new NonTerminal("CDataSection", () => new CDataSection());
-			var processingInstruction = new NonTerminal("ProcessingInstruction", () => new ProcessingInstruction());
-			var declaration = new NonTerminal("Declaration", () => new Declaration());
-			var docTypeDeclaration = new NonTerminal("DocTypeDeclaration");
+			NonTerminal compilationUnit = new NonTerminal("CompilationUnit", () => new CompilationUnit());
+			NonTerminal element = new NonTerminal("Element", () => new Element());
+			NonTerminal attribute = new NonTerminal("ElementAttribute", () => new ElementAttribute());
+			NonTerminal endTag = new NonTerminal("EndTag", () => new EndTag());
+			NonTerminal unexpectedEndTag = new NonTerminal("UnexpectedEndTag");
+			NonTerminal comment = new NonTerminal("Comment", () => new Comment());
+			NonTerminal cDataSection = new NonTerminal("CDataSection", () => new CDataSection());
+			NonTerminal processingInstruction = new NonTerminal("ProcessingInstruction", () => new ProcessingInstruction());
+			NonTerminal declaration = new NonTerminal("Declaration", () => new Declaration());
+			NonTerminal docTypeDeclaration = new NonTerminal("DocTypeDeclaration");
 
 			// Markup that may stand in element content and, but for end tags, at the top level
-			var markup = element
+			Term markup = element
 				| comment
 				| cDataSection
 				| processingInstruction
@@ -99,8 +99,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			compilationUnit.CompleteActions.Add(PostAction_X4b);
 
 			// An element's content is grouped under the "children" label, from the '>' to its end tag
-			var attributeValue = attributeValueStart + attributeValueText.Optional() + attributeValueEnd;
-			var elementContent = (startTagEnd + markup.ZeroOrMore() + endTag.When(Guard_Recover).Optional())["children"].When(Guard_ISEL);
+			Term attributeValue = attributeValueStart + attributeValueText.Optional() + attributeValueEnd;
+			Term elementContent = (startTagEnd + markup.ZeroOrMore() + endTag.When(Guard_Recover).Optional())["children"].When(Guard_ISEL);
 			element.Production = startTagStart
 				+ startTagName.OnComplete(PostAction_XO)
 				+ (startTagText.OnComplete(SkipWhiteSpaceAction) | attribute).ZeroOrMore()
@@ -130,25 +130,35 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			this.Root = compilationUnit;
 		}
 
-		#region AST construction
-
+		#region CreateTerminal
 		/// <summary>
 		/// Creates a terminal whose error messages name it with the specified resource.
 		/// </summary>
+		/// <param name="tokenId">The ID of the token that the terminal matches.</param>
+		/// <param name="key">The key of the terminal, which names it when there is no resource.</param>
+		/// <param name="errorAlias">The resource that names the terminal in error messages, if any.</param>
+		/// <returns>A new <see cref="Terminal"/>.</returns>
 		private static Terminal CreateTerminal(Int32 tokenId, String key, SRName? errorAlias) {
 			return new Terminal(tokenId, key) { ErrorAlias = (errorAlias.HasValue ? StringResources.GetString(errorAlias.Value) : key) };
 		}
-
+		#endregion // CreateTerminal
+	
+		#region GetXmlNodes
 		/// <summary>
 		/// Returns the nodes of the matches that are nodes of the XML AST, leaving out matched tokens.
 		/// </summary>
+		/// <param name="nodes">The nodes of the matches.</param>
+		/// <returns>The nodes of the XML AST.</returns>
 		private static IAstNode[] GetXmlNodes(System.Collections.Generic.IEnumerable<IAstNode> nodes) {
 			return nodes.Where(n => (n != null) && (n.Id >= XmlAstNodeId.CompilationUnit) && (n.Id <= XmlAstNodeId.ProcessingInstruction)).ToArray();
 		}
-
+		#endregion // GetXmlNodes
+	
+		#region BuildCompilationUnit
 		/// <summary>
-		/// Adds the top-level nodes to the compilation unit.
+		/// Performs the 'BuildCompilationUnit' action, which adds the top-level nodes to the compilation unit.
 		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		private void BuildCompilationUnit(IParserState state) {
 			CompilationUnit compilationUnit = (CompilationUnit)state.AstNodeBuilder.Matches[0].Node;
 			foreach (IAstNode node in GetXmlNodes(state.AstNodeBuilder.Matches.Skip(1).Select(m => m.Node)))
@@ -156,10 +166,13 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			compilationUnit.StartOffset = 0;
 			compilationUnit.EndOffset = state.Snapshot.Length;
 		}
-
+		#endregion // BuildCompilationUnit
+	
+		#region BuildElement
 		/// <summary>
-		/// Fills the element with its name, attributes, content and end tag.
+		/// Performs the 'BuildElement' action, which fills the element with its name, attributes, content and end tag.
 		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		private void BuildElement(IParserState state) {
 			Element element = (Element)state.AstNodeBuilder.Matches[0].Node;
 			element.Name = state.AstNodeBuilder.Matches[2].Node.Value;
@@ -183,10 +196,13 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				element.Content = content;
 			}
 		}
-
+		#endregion // BuildElement
+	
+		#region BuildElementAttribute
 		/// <summary>
-		/// Fills the attribute with its name and value text.
+		/// Performs the 'BuildElementAttribute' action, which fills the attribute with its name and value text.
 		/// </summary>
+		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		private void BuildElementAttribute(IParserState state) {
 			ElementAttribute attribute = (ElementAttribute)state.AstNodeBuilder.Matches[0].Node;
 			foreach (IAstNodeMatch match in state.AstNodeBuilder.Matches.Skip(1)) {
@@ -203,8 +219,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				}
 			}
 		}
-
-		#endregion
+		#endregion // BuildElementAttribute
 	
 		#region ErrorRecoveryState_6
 		/// <summary>

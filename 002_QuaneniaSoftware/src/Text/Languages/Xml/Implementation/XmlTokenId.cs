@@ -41,29 +41,41 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		public const Int32 EndTagStart = 12016;
 		/// <summary>The "&gt;" of an end tag.</summary>
 		public const Int32 TagEnd = 12017;
+		/// <summary>The text of a comment.</summary>
 		public const Int32 CommentText = 12018;
 		/// <summary>The "&lt;!--" that starts a comment.</summary>
 		public const Int32 Comment = 12019;
 		/// <summary>The same as <see cref="Comment"/>.</summary>
 		public const Int32 CommentStart = Comment;
+		/// <summary>The "--&gt;" that ends a comment.</summary>
 		public const Int32 CommentEnd = 12020;
+		/// <summary>The text of a processing instruction.</summary>
 		public const Int32 ProcessingInstructionText = 12021;
+		/// <summary>The "&lt;?" that starts a processing instruction.</summary>
 		public const Int32 ProcessingInstructionStart = 12022;
+		/// <summary>The "?&gt;" that ends a processing instruction.</summary>
 		public const Int32 ProcessingInstructionEnd = 12023;
 		/// <summary>The "&lt;?xml" that starts the XML declaration.</summary>
 		public const Int32 DeclarationStart = 12024;
+		/// <summary>The text of the XML declaration.</summary>
 		public const Int32 DeclarationText = 12025;
+		/// <summary>The "?&gt;" that ends the XML declaration.</summary>
 		public const Int32 DeclarationEnd = 12026;
+		/// <summary>The text of a document type declaration outside its internal subset.</summary>
 		public const Int32 DocumentTypeText = 12027;
 		/// <summary>The "&lt;!DOCTYPE" that starts a document type declaration.</summary>
 		public const Int32 DocumentTypeStart = 12028;
+		/// <summary>The "&gt;" that ends a document type declaration.</summary>
 		public const Int32 DocumentTypeEnd = 12029;
 		/// <summary>The "&lt;![CDATA[" that starts a CDATA section.</summary>
 		public const Int32 CDataStart = 12030;
+		/// <summary>The text of a CDATA section.</summary>
 		public const Int32 CDataText = 12031;
+		/// <summary>The "]]&gt;" that ends a CDATA section.</summary>
 		public const Int32 CDataEnd = 12032;
 		/// <summary>The "[" that starts the internal subset of a document type declaration.</summary>
 		public const Int32 InternalSubsetStart = 12033;
+		/// <summary>The text of the internal subset of a document type declaration.</summary>
 		public const Int32 InternalSubsetText = 12034;
 		/// <summary>The "]" that ends the internal subset of a document type declaration.</summary>
 		public const Int32 InternalSubsetEnd = 12035;
