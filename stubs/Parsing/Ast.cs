@@ -204,7 +204,6 @@ namespace QuaneniaSoftware.Text.Parsing.Implementation
 				result = child;
 			return result;
 		}
-
 	}
 
 	/// <summary>A node of the parsing framework's own: a matched token, or a labelled group of matches.</summary>

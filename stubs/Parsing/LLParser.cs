@@ -190,9 +190,9 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 
 		public Term this[string label] => Decorate(d => d.Label = label);
 
-		public Term Optional() { return new QuantifierTerm(this, 0, 1); }
+		public Term Optional() { return new QuantifierTerm(this, 1); }
 
-		public Term ZeroOrMore() { return new QuantifierTerm(this, 0, int.MaxValue); }
+		public Term ZeroOrMore() { return new QuantifierTerm(this, int.MaxValue); }
 
 		/// <summary>Runs the action after this item has matched.</summary>
 		public Term OnComplete(Action<IParserState> action) { return Decorate(d => d.CompleteActions.Add(action)); }
@@ -349,19 +349,17 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 
 	internal class QuantifierTerm : Term
 	{
-		public QuantifierTerm(Term item, int minimum, int maximum)
+		public QuantifierTerm(Term item, int maximum)
 		{
 			Item = item;
-			Minimum = minimum;
 			Maximum = maximum;
 		}
 
 		public Term Item { get; }
-		public int Minimum { get; }
 		public int Maximum { get; }
 
 		internal override string ExpectedText => Item.ExpectedText;
-		protected override bool ComputeNullable(HashSet<Term> visiting) { return Minimum == 0 || Item.IsNullable(visiting); }
+		protected override bool ComputeNullable(HashSet<Term> visiting) { return true; }
 		protected override void AddFirst(HashSet<int> set, HashSet<Term> visiting) { set.UnionWith(Item.First(visiting)); }
 
 		internal override void Parse(LLParserEngine engine)
@@ -376,8 +374,6 @@ namespace QuaneniaSoftware.Text.Parsing.LLParser.Implementation
 				if (engine.State.TokenReader.Offset == offset)
 					break;
 			}
-			if (count < Minimum)
-				engine.ReportMissing(Item);
 		}
 	}
 

@@ -194,7 +194,7 @@ namespace QuaneniaSoftware.Text.Implementation
 
 		public ITextSnapshotReader GetReader(int offset) { return new TextSnapshotReader(this, offset); }
 
-		public ITextBufferReader GetMergedBufferReader() { return new StringBufferReader(text, TextPosition.Zero); }
+		public ITextBufferReader GetMergedBufferReader() { return new StringBufferReader(this); }
 
 		public TextPosition OffsetToPosition(int offset)
 		{
@@ -260,17 +260,18 @@ namespace QuaneniaSoftware.Text.Implementation
 		}
 	}
 
-	/// <summary>Reads a string, keeping track of line and character positions.</summary>
+	/// <summary>Reads the text of a snapshot, whose lines give the positions.</summary>
 	public class StringBufferReader : ITextBufferReader
 	{
+		private readonly TextSnapshot snapshot;
 		private readonly string text;
 		private readonly Stack<int> saved = new Stack<int>();
 		private int offset;
 
-		public StringBufferReader(string text, TextPosition positionDelta)
+		public StringBufferReader(TextSnapshot snapshot)
 		{
-			this.text = text ?? string.Empty;
-			PositionDelta = positionDelta;
+			this.snapshot = snapshot;
+			text = snapshot.Text;
 		}
 
 		public int Offset {
@@ -280,20 +281,8 @@ namespace QuaneniaSoftware.Text.Implementation
 
 		public int Length => text.Length;
 		public bool IsAtEnd => offset >= text.Length;
-		public TextPosition PositionDelta { get; }
-
-		public TextPosition Position {
-			get {
-				int line = 0, lineStart = 0;
-				for (int index = 0; index < offset; index++) {
-					if ((text[index] == '\n') || ((text[index] == '\r') && ((index + 1 >= text.Length) || (text[index + 1] != '\n')))) {
-						line++;
-						lineStart = index + 1;
-					}
-				}
-				return new TextPosition(line, offset - lineStart);
-			}
-		}
+		public TextPosition PositionDelta => TextPosition.Zero;
+		public TextPosition Position => snapshot.OffsetToPosition(offset);
 
 		public char Peek() { return IsAtEnd ? '\0' : text[offset]; }
 
