@@ -25,9 +25,9 @@ public class EditingTests
 	[InlineData("<root visible=\"true\" | lang=\"en\">", "c", true)]
 	[InlineData("<root c|>", "o", false)]
 	[InlineData("<root>|</root>", "c", false)]
-	// A character typed into an empty attribute value
-	[InlineData("<root color=\"|\"/>", "r", true)]
-	[InlineData("<root color=\"b|\"/>", "r", false)]
+	// A quote typed before a quote makes an empty attribute value
+	[InlineData("<root color=|\"/>", "\"", true)]
+	[InlineData("<root color=\"|\"/>", "r", false)]
 	// The hidden strings of the other triggers are empty with the stand-in, so no typed text is one of them
 	[InlineData("<root>\n  |\n</root>", "<", false)]
 	public void TypingOpensCompletion(string text, string typed, bool opens)
@@ -81,6 +81,11 @@ public class EditingTests
 		editor = IntelliPromptTests.Open("<root>\n  <a>|x</a>\n</root>", false);
 		editor.ActiveView.PressEnter();
 		Assert.Equal("<root>\n  <a>\r\n\t  |x</a>\n</root>", TextWithCaret(editor));
+
+		// After the last start tag at the document's end no end tag follows, so only the indented new line is put in
+		editor = IntelliPromptTests.Open("<root>|", false);
+		editor.ActiveView.PressEnter();
+		Assert.Equal("<root>\r\n\t|", TextWithCaret(editor));
 	}
 
 	[Fact]

@@ -103,6 +103,17 @@ public class IntelliPromptTests
 		Assert.Equal("p", context.NamespaceDeclarations["urn:p"]);
 	}
 
+	[Fact]
+	public void ContextsAtOffsetsInOneRangeAreEqual()
+	{
+		var editor = Open("<root color=\"red\"/>");
+		var factory = new XmlContextFactory();
+		var first = factory.CreateContext(new TextSnapshotOffset(editor.Document.CurrentSnapshot, 7));
+		var second = factory.CreateContext(new TextSnapshotOffset(editor.Document.CurrentSnapshot, 9));
+		Assert.Equal(first, second);
+		Assert.Single(new System.Collections.Generic.HashSet<IXmlContext> { first, second });
+	}
+
 	[Theory]
 	// Child elements, a substitution group's members but not its abstract head; comments everywhere, CDATA where text may go
 	[InlineData("<root>\n  |\n</root>", "<!--, <circle, <size, <square")]
@@ -119,7 +130,7 @@ public class IntelliPromptTests
 	[InlineData("<root visible=\"true\" |/>", "color=\"\", lang=\"\"")]
 	[InlineData("<root c|=\"red\"/>", "color, lang, visible")]
 	// Attribute values
-	[InlineData("<root visible=\"|\"/>", "False, false, True, true")]
+	[InlineData("<root visible=\"|\"/>", "false, true")]
 	[InlineData("<root color=\"|\"/>", "blue, red")]
 	[InlineData("<root x=\"|\"/>", null)]
 	public void CompletionOffersWhatTheContextAllows(string text, string expected)
@@ -175,11 +186,11 @@ public class IntelliPromptTests
 		Assert.Equal("<root \"/>", editor.Document.CurrentSnapshot.Text);
 		Assert.Empty(editor.IntelliPrompt.Sessions);
 
-		// '>' among attributes commits the selected item without being typed, and cancels otherwise
-		editor = Open("<root c|/>");
+		// '>' among attributes commits the selected item and is typed after it, and cancels otherwise
+		editor = Open("<root c|\n");
 		RequestCompletion(editor);
 		editor.ActiveView.TypeText(">");
-		Assert.Equal("<root color=\"\"/>", editor.Document.CurrentSnapshot.Text);
+		Assert.Equal("<root color=\"\">\n", editor.Document.CurrentSnapshot.Text);
 		editor = Open("<root |/>");
 		RequestCompletion(editor).Selection = null;
 		editor.ActiveView.TypeText(">");

@@ -1,16 +1,5 @@
 // Stand-in for the host's lexing and parsing framework: tokens, lexers, AST nodes, parse requests,
 // parse data and errors.
-namespace QuaneniaSoftware.Text
-{
-	using System.Collections.Generic;
-
-	public static class EnumeratorExtensions
-	{
-		/// <summary>Lets an enumerator be walked with <c>foreach</c>.</summary>
-		public static IEnumerator<T> GetEnumerator<T>(this IEnumerator<T> enumerator) { return enumerator; }
-	}
-}
-
 namespace QuaneniaSoftware.Text.Lexing
 {
 	using System.Collections.Generic;

@@ -369,7 +369,6 @@ namespace QuaneniaSoftware.Text.Implementation
 
 		public char PeekCharacter() { return (offset < snapshot.Length) ? snapshot[offset] : '\0'; }
 
-		public char PeekCharacterReverse() { return (offset > 0) ? snapshot[offset - 1] : '\0'; }
 
 		public char ReadCharacterReverse()
 		{

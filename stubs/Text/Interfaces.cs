@@ -77,7 +77,6 @@ namespace QuaneniaSoftware.Text
 		IToken Token { get; }
 		string TokenText { get; }
 		char PeekCharacter();
-		char PeekCharacterReverse();
 		char ReadCharacterReverse();
 		IToken PeekToken();
 		IToken PeekTokenReverse();

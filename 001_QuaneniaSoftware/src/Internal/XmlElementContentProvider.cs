@@ -265,12 +265,11 @@ namespace QuaneniaSoftware.Internal {
 			builder.Append(StringLookup.SrK(1234) + HtmlContentProvider.GetKeywordForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
 				+ SR.GetString(SRName.IntelliPromptPopupContentAttribute) + StringLookup.SrK(1288) + HtmlContentProvider.Escape(this.attribute.QualifiedName.Name) + StringLookup.SrK(1314));
 			if ((this.attribute.AttributeSchemaType != null)) {
-                // The namespace line comes from the attribute's schema type's qualified name, not
-                // the attribute's own name. It is skipped when that type is unresolved or has no
-                // namespace.
-                if ((! String.IsNullOrEmpty(this.attribute.AttributeSchemaType.QualifiedName.Namespace))) {
+                // The namespace line shows the attribute's own namespace. It is skipped when the
+                // attribute's type is unresolved or the attribute has no namespace.
+                if ((! String.IsNullOrEmpty(this.attribute.QualifiedName.Namespace))) {
 					builder.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
-						+ SR.GetString(SRName.IntelliPromptPopupContentNamespace) + StringLookup.SrK(1228) + HtmlContentProvider.Escape(this.attribute.AttributeSchemaType.QualifiedName.Namespace) + StringLookup.SrK(1408));
+						+ SR.GetString(SRName.IntelliPromptPopupContentNamespace) + StringLookup.SrK(1228) + HtmlContentProvider.Escape(this.attribute.QualifiedName.Namespace) + StringLookup.SrK(1408));
 				}
 			}
 			this.AppendDocumentation(builder, this.attribute);

@@ -60,8 +60,8 @@ namespace QuaneniaSoftware.Internal
 
 		public override int GetHashCode()
 		{
-			// The hash comes from the snapshot offset.
-			return SnapshotOffset.GetHashCode();
+			// The hash comes from the initialization range, which Equals compares.
+			return InitializationSnapshotRange.GetHashCode();
 		}
 
 		public TextSnapshotRange? InitializationSnapshotRange {

@@ -31,7 +31,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters", MessageId = "QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation.CompletionItem.#ctor(System.String,QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.IImageSourceProvider,QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.IContentProvider,System.String,System.String,System.Object)")]
         private static bool AddEndTagCompletionItem(Dictionary<String, ICompletionItem> completionItems, IXmlContext context, string insertPrefix, bool includeCommitCharacter) {
             bool result = false;
-            if ((context.ElementHierarchy != null) && (context.SchemaResolver != null)) {
+            if (context.ElementHierarchy != null) {
                 // Walks the hierarchy from the innermost element outward, so the first element
                 // without an end tag is the one closed; later unclosed ancestors are skipped by
                 // the break below.
@@ -143,9 +143,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
             if (simpleType == null) return;
 
             if (simpleType.TypeCode == XmlTypeCode.Boolean) {
-                // Both capitalized and lowercase spellings are offered for boolean types; the
-                // dictionary keys are case-sensitive, so all four survive as separate items.
-                foreach (string lc in new string[] {"True", "False", "true", "false"}) {
+                // Only the lowercase spellings are valid boolean literals, so only they are offered.
+                foreach (string lc in new string[] {"true", "false"}) {
                     completionItems[lc] = new CompletionItem(
                         text: lc,
                         imageSourceProvider: new CommonImageSourceProvider(CommonImageKind.Enum)

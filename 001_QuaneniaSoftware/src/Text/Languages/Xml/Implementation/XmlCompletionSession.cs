@@ -69,9 +69,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
                         // the base handling.
                         if ((xmlContext != null) && (xmlContext.Type == XmlContextType.InsideAttribute)) {
                             if ((this.Selection != null) && (this.Selection.State == CompletionSelectionState.Selected)) {
-                                // The ">" is consumed when an item is committed, so only the item
-                                // text is inserted.
-                                e.Handled = true;
+                                // The ">" is swallowed only when the committed text already ends
+                                // with one; otherwise it is typed after the item and ends the tag.
+                                e.Handled = ((this.Selection.Item.AutoCompletePreText != null) && (this.Selection.Item.AutoCompletePreText.EndsWith(">", StringComparison.Ordinal)));
                                 this.Commit();
                             } else {
                                 this.Cancel();

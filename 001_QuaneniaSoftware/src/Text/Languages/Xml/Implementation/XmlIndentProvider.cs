@@ -57,6 +57,11 @@ void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor e
 		}
 		return false;
 	}
+	// Reaching the end of the snapshot means no 12016 token follows.
+	if (reader.IsAtSnapshotEnd)
+	{
+		return false;
+	}
 	// Steps back from the 12016 token and scans leftward across 12003 tokens; true only when a
 	// 12008 token on the same line comes first.
 	reader.GoToPreviousToken();

@@ -129,10 +129,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
             if ((chr == '"') || (chr == '\'')) {
                 QuaneniaSoftware.Text.Lexing.IToken token = reader.Token;
                 if ((token != null) && (token.Id == 12014)) {
-                    // This moves back one character so the next reverse peek looks at the
-                    // character before the caret's own position.
-                    reader.ReadCharacterReverse();
-                    if (reader.PeekCharacterReverse() == chr)
+                    // This reads back one character, the character just before the caret.
+                    if (reader.ReadCharacterReverse() == chr)
                         RequestCompletion(editor.ActiveView);
                 }
                 return;

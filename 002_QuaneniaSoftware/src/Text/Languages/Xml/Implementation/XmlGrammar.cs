@@ -567,7 +567,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			Int32 offset = state.TokenReader.Token.StartOffset;
 			// The token is expected to begin with the closing delimiter; if not, an error is
 			// reported over the token but parsing goes on.
-			if ((offset >= 0) && (offset <= state.Snapshot.Length) && (state.Snapshot[offset] != '>'))
+			if ((offset >= 0) && (offset < state.Snapshot.Length) && (state.Snapshot[offset] != '>'))
 				state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalEndTagEndDelimiterErrorAlias)), state.TokenReader.Token.PositionRange));
 		}
 		#endregion // CheckEndTagEndDelimiterAction
@@ -651,7 +651,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			Int32 offset = state.TokenReader.Token.StartOffset;
 			// The expected separator is whitespace; otherwise the error is reported and tokens are
 			// skipped to the end of the start tag.
-			if ((offset >= 0) && (offset <= state.Snapshot.Length) && (!Char.IsWhiteSpace(state.Snapshot[offset]))) {
+			if ((offset >= 0) && (offset < state.Snapshot.Length) && (!Char.IsWhiteSpace(state.Snapshot[offset]))) {
 				state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalStartTagAttributeNameErrorAlias)), state.TokenReader.Token.PositionRange));
 				ErrorRecoveryState_8(state);
 			}

@@ -229,7 +229,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 						}
 						try
 						{
-							XmlReader reader = this.CreateXmlReader(textBufferReader, settings, context);
+							using XmlReader reader = this.CreateXmlReader(textBufferReader, settings, context);
 							if (reader != null)
 							{
 								while (reader.Read())

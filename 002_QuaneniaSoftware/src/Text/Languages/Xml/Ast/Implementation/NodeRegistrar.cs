@@ -55,8 +55,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         }
 
         protected override System.Collections.Generic.IEnumerator<QuaneniaSoftware.Text.Parsing.IAstNode> GetChildrenEnumerator() {
-            foreach (QuaneniaSoftware.Text.Parsing.IAstNode child in base.GetChildrenEnumerator()) {
-                yield return child;
+            System.Collections.Generic.IEnumerator<QuaneniaSoftware.Text.Parsing.IAstNode> baseChildren = base.GetChildrenEnumerator();
+            while (baseChildren.MoveNext()) {
+                yield return baseChildren.Current;
             }
             if ((this._nodes != null)) {
                 foreach (QuaneniaSoftware.Text.Parsing.IAstNode child in this._nodes) {
@@ -98,8 +99,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         }
 
         protected override System.Collections.Generic.IEnumerator<QuaneniaSoftware.Text.Parsing.IAstNode> GetChildrenEnumerator() {
-            foreach (QuaneniaSoftware.Text.Parsing.IAstNode child in base.GetChildrenEnumerator()) {
-                yield return child;
+            System.Collections.Generic.IEnumerator<QuaneniaSoftware.Text.Parsing.IAstNode> baseChildren = base.GetChildrenEnumerator();
+            while (baseChildren.MoveNext()) {
+                yield return baseChildren.Current;
             }
             if ((this._nodes != null)) {
                 foreach (QuaneniaSoftware.Text.Parsing.IAstNode child in this._nodes) {
@@ -174,8 +176,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         }
 
         protected override System.Collections.Generic.IEnumerator<QuaneniaSoftware.Text.Parsing.IAstNode> GetChildrenEnumerator() {
-            foreach (QuaneniaSoftware.Text.Parsing.IAstNode child in base.GetChildrenEnumerator()) {
-                yield return child;
+            System.Collections.Generic.IEnumerator<QuaneniaSoftware.Text.Parsing.IAstNode> baseChildren = base.GetChildrenEnumerator();
+            while (baseChildren.MoveNext()) {
+                yield return baseChildren.Current;
             }
             if ((this._attributes != null)) {
                 foreach (QuaneniaSoftware.Text.Parsing.IAstNode child in this._attributes) {
