@@ -14,7 +14,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 	using LLParserSR = QuaneniaSoftware.Products.Text.LLParser.SR;
 	using LLParserSRName = QuaneniaSoftware.Products.Text.LLParser.SRName;
 	using StringResources = QuaneniaSoftware.Products.Text.Addons.Xml.SR;
-	using XmlSyntaxNodeId = QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation.XmlAstNodeId;
 
 	/// <summary>
 	/// Represents the grammar for XML.
@@ -89,25 +88,25 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				| text
 				| whiteSpace
 				| entity
-				| unexpectedEndTag.When(Guard_ESTOEE)
+				| unexpectedEndTag.When(IsUnexpectedEndTag)
 				| loneStartTagStart.OnComplete(ReportMissingStartTagNameParseError)
 				| loneEndTagStart.OnComplete(ReportMissingEndTagTextParseError);
 
-			compilationUnit.InitializeAction = InitAction_XO;
+			compilationUnit.InitializeAction = InitializeParserContextAction;
 			compilationUnit.Production = (declaration | docTypeDeclaration | markup).ZeroOrMore();
 			compilationUnit.CompleteActions.Add(BuildCompilationUnit);
-			compilationUnit.CompleteActions.Add(PostAction_X4b);
+			compilationUnit.CompleteActions.Add(CheckDocumentAction);
 
 			// An element's content is grouped under the "children" label, from the '>' to its end tag
 			Term attributeValue = attributeValueStart + attributeValueText.Optional() + attributeValueEnd;
-			Term elementContent = (startTagEnd + markup.ZeroOrMore() + endTag.When(Guard_Recover).Optional())["children"].When(Guard_ISEL);
+			Term elementContent = (startTagEnd + markup.ZeroOrMore() + endTag.When(ClosesInnermostElement).Optional())["children"].When(HasElementContent);
 			element.Production = startTagStart
-				+ startTagName.OnComplete(PostAction_XO)
+				+ startTagName.OnComplete(OpenElementAction)
 				+ (startTagText.OnComplete(SkipWhiteSpaceAction) | attribute).ZeroOrMore()
 				+ emptyElementEnd.Optional()
 				+ (elementContent | startTagEnd).OnError(ReportExpectingEndTagParseError);
-			element.CompleteActions.Add(PA_XD);
-			element.CompleteActions.Add(PostAction_X8);
+			element.CompleteActions.Add(ExtendChildrenRangeAction);
+			element.CompleteActions.Add(CloseElementAction);
 			element.CompleteActions.Add(BuildElement);
 
 			attribute.Production = (attributeName + attributeValue.Optional()) | attributeValue;
@@ -118,13 +117,13 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			unexpectedEndTag.Production = endTagStart + endTagName + endTagEnd.Optional();
 			unexpectedEndTag.CompleteActions.Add(ReportUnexpectedEndTagParseError);
 
-			comment.Production = commentStart + commentText.Optional() + commentEnd.OnError(ErrorRecoveryState_7);
-			cDataSection.Production = cDataStart + cDataText.Optional() + cDataEnd.OnError(ErrorRecoveryState_7);
-			processingInstruction.Production = piStart + piText.Optional() + piEnd.OnError(ErrorRecoveryState_7);
-			declaration.Production = declarationStart + declarationText.Optional() + declarationEnd.OnError(ErrorRecoveryState_6);
+			comment.Production = commentStart + commentText.Optional() + commentEnd.OnError(RecoverToContentStart);
+			cDataSection.Production = cDataStart + cDataText.Optional() + cDataEnd.OnError(RecoverToContentStart);
+			processingInstruction.Production = piStart + piText.Optional() + piEnd.OnError(RecoverToContentStart);
+			declaration.Production = declarationStart + declarationText.Optional() + declarationEnd.OnError(RecoverToMarkupStart);
 			docTypeDeclaration.Production = docTypeStart
 				+ (docTypeText | (internalSubsetStart + internalSubsetText.Optional() + internalSubsetEnd)).ZeroOrMore()
-				+ docTypeEnd.OnError(ErrorRecoveryState_6);
+				+ docTypeEnd.OnError(RecoverToMarkupStart);
 			docTypeDeclaration.CompleteActions.Add(RemoveInvalidMatchAction);
 
 			this.Root = compilationUnit;
@@ -221,62 +220,62 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		}
 		#endregion // BuildElementAttribute
 	
-		#region ErrorRecoveryState_6
+		#region RecoverToMarkupStart
 		/// <summary>
-		/// Performs the 'ErrorRecoveryState_6' action.
+		/// Performs the 'RecoverToMarkupStart' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
-		private IParserErrorResult ErrorRecoveryState_6(IParserState state) {
+		private IParserErrorResult RecoverToMarkupStart(IParserState state) {
 			// Recovery skips to the next token that can begin markup, so a single bad stretch does
 			// not lose the rest of the document.
 			state.TokenReader.AdvanceTo(new Int32[] {
-				(Int32)(XmlTokenId.StartTagStart),
-				(Int32)(XmlTokenId.EndTagStart),
-				(Int32)(XmlTokenId.DeclarationStart),
-				(Int32)(XmlTokenId.CommentStart),
-				(Int32)(XmlTokenId.DocumentTypeStart),
-				(Int32)(XmlTokenId.ProcessingInstructionStart),
-				(Int32)(XmlTokenId.CDataStart)
+				XmlTokenId.StartTagStart,
+				XmlTokenId.EndTagStart,
+				XmlTokenId.DeclarationStart,
+				XmlTokenId.CommentStart,
+				XmlTokenId.DocumentTypeStart,
+				XmlTokenId.ProcessingInstructionStart,
+				XmlTokenId.CDataStart
 			}
 			);
 			return ParserErrorResults.Continue;
 		}
-		#endregion // ErrorRecoveryState_6
+		#endregion // RecoverToMarkupStart
 	
-		#region ErrorRecoveryState_7
+		#region RecoverToContentStart
 		/// <summary>
-		/// Performs the 'ErrorRecoveryState_7' action.
+		/// Performs the 'RecoverToContentStart' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
-		private IParserErrorResult ErrorRecoveryState_7(IParserState state) {
+		private IParserErrorResult RecoverToContentStart(IParserState state) {
 			state.TokenReader.AdvanceTo(new Int32[] {
-				(Int32)(XmlTokenId.CommentStart),
-				(Int32)(XmlTokenId.ProcessingInstructionStart),
-				(Int32)(XmlTokenId.CDataStart),
-				(Int32)(XmlTokenId.Text)
+				XmlTokenId.CommentStart,
+				XmlTokenId.ProcessingInstructionStart,
+				XmlTokenId.CDataStart,
+				XmlTokenId.Text
 			}
 			);
 			return ParserErrorResults.Continue;
 		}
-		#endregion // ErrorRecoveryState_7
+		#endregion // RecoverToContentStart
 	
-		#region ErrorRecoveryState_8
+		#region RecoverToStartTagEnd
 		/// <summary>
-		/// Performs the 'ErrorRecoveryState_8' action.
+		/// Performs the 'RecoverToStartTagEnd' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		/// <returns>An <see cref="IParserErrorResult"/>.</returns>
-		private IParserErrorResult ErrorRecoveryState_8(IParserState state) {
+		private IParserErrorResult RecoverToStartTagEnd(IParserState state) {
 			state.TokenReader.AdvanceTo(new Int32[] {
-				(Int32)(XmlTokenId.StartTagEnd),
-				(Int32)(XmlTokenId.EmptyElementEnd)
+				XmlTokenId.StartTagEnd,
+				XmlTokenId.EmptyElementEnd
 			}
 			);
 			return ParserErrorResults.Continue;
 		}
-		#endregion // ErrorRecoveryState_8
+		#endregion // RecoverToStartTagEnd
 	
 		#region RemoveInvalidMatchAction
 		/// <summary>
@@ -295,21 +294,21 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		}
 		#endregion // RemoveInvalidMatchAction
 	
-		#region Guard_ESTOEE
+		#region IsUnexpectedEndTag
 		/// <summary>
-		/// Performs the 'Guard_ESTOEE' action.
+		/// Performs the 'IsUnexpectedEndTag' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		/// <returns><c>true</c> to continue processing; otherwise, <c>false</c> to cancel processing.</returns>
-		private Boolean Guard_ESTOEE(IParserState state) {
+		private Boolean IsUnexpectedEndTag(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if (context == null)
 				return false;
 			
-			if (state.TokenReader.LookAheadToken.Id == (Int32)(XmlTokenId.EndTagStart)) {
+			if (state.TokenReader.LookAheadToken.Id == XmlTokenId.EndTagStart) {
 				IToken nextToken = state.TokenReader.GetLookAheadToken(2);
-				if ((nextToken.Id == (Int32)(XmlTokenId.Name)) || (nextToken.Id == (Int32)(XmlTokenId.TagEnd))) {
-					String tagName = (nextToken.Id == (Int32)(XmlTokenId.Name) ? state.TokenReader.GetTokenText(nextToken).Trim() : null);
+				if ((nextToken.Id == XmlTokenId.Name) || (nextToken.Id == XmlTokenId.TagEnd)) {
+					String tagName = (nextToken.Id == XmlTokenId.Name ? state.TokenReader.GetTokenText(nextToken).Trim() : null);
 					IAstNode matchingOpenNode = null;
 					// The stack enumerates from most recent to oldest, so the nearest open element
 					// with this name is found first; a nameless end tag compares null against each
@@ -337,40 +336,40 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 			return false;
 		}
-		#endregion // Guard_ESTOEE
+		#endregion // IsUnexpectedEndTag
 	
-		#region Guard_ISEL
+		#region HasElementContent
 		/// <summary>
-		/// Performs the 'Guard_ISEL' action.
+		/// Performs the 'HasElementContent' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		/// <returns><c>true</c> to continue processing; otherwise, <c>false</c> to cancel processing.</returns>
-		private Boolean Guard_ISEL(IParserState state) {
+		private Boolean HasElementContent(IParserState state) {
 			IToken token = state.TokenReader.LookAheadToken;
-			if (token.Id == (Int32)(XmlTokenId.StartTagEnd))
+			if (token.Id == XmlTokenId.StartTagEnd)
 				return (token.Length == 1);
 
 			return false;
 		}
-		#endregion // Guard_ISEL
+		#endregion // HasElementContent
 	
-		#region Guard_Recover
+		#region ClosesInnermostElement
 		/// <summary>
-		/// Performs the 'Guard_Recover' action.
+		/// Performs the 'ClosesInnermostElement' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
 		/// <returns><c>true</c> to continue processing; otherwise, <c>false</c> to cancel processing.</returns>
-		private Boolean Guard_Recover(IParserState state) {
+		private Boolean ClosesInnermostElement(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if (context == null)
 				return false;
 			
-			if (state.TokenReader.LookAheadToken.Id == (Int32)(XmlTokenId.EndTagStart)) {
+			if (state.TokenReader.LookAheadToken.Id == XmlTokenId.EndTagStart) {
 				IToken nextToken = state.TokenReader.GetLookAheadToken(2);
-				if ((nextToken.Id == (Int32)(XmlTokenId.Name)) || (nextToken.Id == (Int32)(XmlTokenId.TagEnd))) {
+				if ((nextToken.Id == XmlTokenId.Name) || (nextToken.Id == XmlTokenId.TagEnd)) {
 					// A name matching the innermost open element means normal processing
 					// continues; a nameless end tag never matches.
-					if ((nextToken.Id == (Int32)(XmlTokenId.Name)) && (context.ElementStack.Peek().Value == state.TokenReader.GetTokenText(nextToken).Trim()))
+					if ((nextToken.Id == XmlTokenId.Name) && (context.ElementStack.Peek().Value == state.TokenReader.GetTokenText(nextToken).Trim()))
 						return true;
 	
 					// The top open element has no end tag of its own, so it is popped and reported
@@ -383,24 +382,24 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 			return false;
 		}
-		#endregion // Guard_Recover
+		#endregion // ClosesInnermostElement
 	
-		#region InitAction_XO
+		#region InitializeParserContextAction
 		/// <summary>
-		/// Performs the 'InitAction_XO' action.
+		/// Performs the 'InitializeParserContextAction' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
-		private void InitAction_XO(IParserState state) {
+		private void InitializeParserContextAction(IParserState state) {
 			state.CustomData = new XmlParserContext();
 		}
-		#endregion // InitAction_XO
+		#endregion // InitializeParserContextAction
 	
-		#region PA_XD
+		#region ExtendChildrenRangeAction
 		/// <summary>
-		/// Performs the 'PA_XD' action.
+		/// Performs the 'ExtendChildrenRangeAction' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
-		private void PA_XD(IParserState state) {
+		private void ExtendChildrenRangeAction(IParserState state) {
 			if ((state.TokenReader.LookAheadToken != null)) {
 				IAstNodeMatch node = state.AstNodeBuilder.Matches.LastOrDefault(
 					n => (n.Label == "children")
@@ -413,14 +412,14 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				}
 			}
 		}
-		#endregion // PA_XD
+		#endregion // ExtendChildrenRangeAction
 	
-		#region PostAction_X4b
+		#region CheckDocumentAction
 		/// <summary>
-		/// Performs the 'PostAction_X4b' action.
+		/// Performs the 'CheckDocumentAction' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
-		private void PostAction_X4b(IParserState state) {
+		private void CheckDocumentAction(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if (context == null)
 				return;
@@ -439,7 +438,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 					Element element = null;
 					if (rootNode.HasChildren) {
 						foreach (IAstNode node in rootNode.Children) {
-							if (node.Id == (Int32)(XmlSyntaxNodeId.Element)) {
+							if (node.Id == XmlAstNodeId.Element) {
 								element = node as Element;
 								if (element != null) {
 									elementCount++;
@@ -466,14 +465,14 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			if (state.ParseErrors.Any())
 				context.IsWellFormed = false;
 		}
-		#endregion // PostAction_X4b
+		#endregion // CheckDocumentAction
 	
-		#region PostAction_X8
+		#region CloseElementAction
 		/// <summary>
-		/// Performs the 'PostAction_X8' action.
+		/// Performs the 'CloseElementAction' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
-		private void PostAction_X8(IParserState state) {
+		private void CloseElementAction(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if ((context == null) || (context.ElementStack.Count <= 0))
 				return;
@@ -491,7 +490,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 	
 			IAstNode startTagNode = binding.Node.Children[0];
 			if (startTagNode != null) {
-				if (startTagNode.Id == (Int32)(XmlSyntaxNodeId.StartTag)) {
+				if (startTagNode.Id == XmlAstNodeId.StartTag) {
 					// The start offset moves forward one character only when the node spans at
 					// least one character, so a zero-length node never ends up with its start past
 					// its end.
@@ -505,7 +504,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			IAstNode endTagNode = binding.Node.Children[binding.Node.Children.Count - 1];
 			if ((endTagNode == null) || (endTagNode == startTagNode))
 				return;
-			if (endTagNode.Id != (Int32)(XmlSyntaxNodeId.EndTag)) {
+			if (endTagNode.Id != XmlAstNodeId.EndTag) {
 				// When the last child is not an end tag, that slot is set to null and the stack is
 				// left alone, so the element stays open for the unclosed tag checks.
 				binding.Node.Children[binding.Node.Children.Count - 1] = null;
@@ -544,19 +543,19 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			if ((String.Compare(openNodeName, endTagName, StringComparison.Ordinal) == 0))
 				context.ElementStack.Pop();
 		}
-		#endregion // PostAction_X8
+		#endregion // CloseElementAction
 	
-		#region PostAction_XO
+		#region OpenElementAction
 		/// <summary>
-		/// Performs the 'PostAction_XO' action.
+		/// Performs the 'OpenElementAction' action.
 		/// </summary>
 		/// <param name="state">The current <see cref="IParserState"/>.</param>
-		private void PostAction_XO(IParserState state) {
+		private void OpenElementAction(IParserState state) {
 			XmlParserContext context = state.CustomData as XmlParserContext;
 			if (context != null)
 				context.ElementStack.Push(state.AstNodeBuilder.Matches[2].Node);
 		}
-		#endregion // PostAction_XO
+		#endregion // OpenElementAction
 	
 		#region CheckEndTagEndDelimiterAction
 		/// <summary>
@@ -593,7 +592,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		private void ReportMissingEndTagEndDelimiterParseError(IParserState state) {
 			state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, ResourceStrings.AyI(1756)), state.TokenReader.Token.PositionRange));
 			// After the error, tokens are skipped to the next start tag end or empty element end.
-			ErrorRecoveryState_8(state);
+			RecoverToStartTagEnd(state);
 		}
 		#endregion // ReportMissingEndTagEndDelimiterParseError
 	
@@ -653,7 +652,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			// skipped to the end of the start tag.
 			if ((offset >= 0) && (offset < state.Snapshot.Length) && (!Char.IsWhiteSpace(state.Snapshot[offset]))) {
 				state.ReportError(new ParseError(ParseErrorLevel.Error, LLParserSR.GetString(ExpectedItemErrorName, StringResources.GetString(SRName.TerminalStartTagAttributeNameErrorAlias)), state.TokenReader.Token.PositionRange));
-				ErrorRecoveryState_8(state);
+				RecoverToStartTagEnd(state);
 			}
 		}
 		#endregion // SkipWhiteSpaceAction
