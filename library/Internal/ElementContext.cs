@@ -33,11 +33,11 @@ namespace QuaneniaSoftware.Internal
 			if (namespaceDeclarations == null)
 				throw new ArgumentNullException("namespaceDeclarations");
 
-			foreach (KeyValuePair<string, string> declaration in elementInfo.rIy())
+			foreach (KeyValuePair<string, string> declaration in elementInfo.GetNamespaceDeclarations())
 				namespaceDeclarations[declaration.Key] = declaration.Value;
 
-			startTagNameSnapshotRange = elementInfo.NIk();
-			endTagSnapshotRange = elementInfo.Dz();
+			startTagNameSnapshotRange = elementInfo.GetNameRange();
+			endTagSnapshotRange = elementInfo.GetEndTagRange();
 
 			// The name range is split into prefix and local name as an attribute name is.
 			ElementName elementName = new ElementName();
@@ -51,7 +51,7 @@ namespace QuaneniaSoftware.Internal
 				ns = null;
 			qualifiedName = new XmlQualifiedName(name, ns);
 
-			foreach (ElementName attributeName in elementInfo.pF())
+			foreach (ElementName attributeName in elementInfo.GetAttributes())
 			{
 				XmlAttributeContextImpl attribute = new XmlAttributeContextImpl(attributeName, this, namespaceDeclarations);
 				if (attribute.QualifiedName != null)

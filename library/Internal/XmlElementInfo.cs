@@ -17,54 +17,54 @@ namespace QuaneniaSoftware.Internal
 		private TextSnapshotRange? endTagRange;
 
 		/// <summary>Returns the AST node of the element, if it came from the AST.</summary>
-		public IAstNode Dp()
+		public IAstNode GetAstNode()
 		{
 			return astNode;
 		}
 
 		/// <summary>Sets the AST node of the element.</summary>
-		public void XP(IAstNode value)
+		public void SetAstNode(IAstNode value)
 		{
 			astNode = value;
 		}
 
 		/// <summary>Returns the range of the element's name in its start tag.</summary>
-		public TextSnapshotRange NIk()
+		public TextSnapshotRange GetNameRange()
 		{
 			return nameRange;
 		}
 
 		/// <summary>Sets the range of the element's name in its start tag.</summary>
-		public void SI8(TextSnapshotRange value)
+		public void SetNameRange(TextSnapshotRange value)
 		{
 			nameRange = value;
 		}
 
 		/// <summary>Takes the element's trimmed name, as the AST gives it; the name range holds the same text, so it is not kept.</summary>
-		public void jIG(string value)
+		public void SetName(string value)
 		{
 		}
 
 		/// <summary>Returns the names of the element's attributes.</summary>
-		public List<ElementName> pF()
+		public List<ElementName> GetAttributes()
 		{
 			return attributes;
 		}
 
 		/// <summary>Returns the namespaces the element declares, keyed by prefix; the default namespace has the empty prefix.</summary>
-		public Dictionary<string, string> rIy()
+		public Dictionary<string, string> GetNamespaceDeclarations()
 		{
 			return namespaceDeclarations;
 		}
 
 		/// <summary>Returns the range of the element's end tag, or <see langword="null"/> when it has none.</summary>
-		public TextSnapshotRange? Dz()
+		public TextSnapshotRange? GetEndTagRange()
 		{
 			return endTagRange;
 		}
 
 		/// <summary>Sets the range of the element's end tag.</summary>
-		public void jIN(TextSnapshotRange? value)
+		public void SetEndTagRange(TextSnapshotRange? value)
 		{
 			endTagRange = value;
 		}

@@ -28,9 +28,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			// A name carrying this prefix stores its namespace under the text after the first six
 			// characters. Any other xmlns-style name is stored under the empty key.
 			if (attributeName.StartsWith(ResourceStrings.AyI(334), StringComparison.Ordinal))
-				elementInfo.rIy()[attributeName.Substring(6)] = attributeValue;
+				elementInfo.GetNamespaceDeclarations()[attributeName.Substring(6)] = attributeValue;
 			else
-				elementInfo.rIy()[string.Empty] = attributeValue;
+				elementInfo.GetNamespaceDeclarations()[string.Empty] = attributeValue;
 		}
 
 		/// <summary>
@@ -79,11 +79,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation.Element element = astNode as QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation.Element;
 				if ((element != null) && (element.Name != null) && (element.StartOffset != null)) {
 					XmlElementInfo elementInfo = new XmlElementInfo();
-					elementInfo.XP(astNode);
+					elementInfo.SetAstNode(astNode);
 					// The name range starts one character after the element start, past the
 					// opening tag character, and spans the untrimmed name length.
-					elementInfo.SI8(new TextSnapshotRange(snapshotOffset.Snapshot, element.StartOffset.Value + 1, element.StartOffset.Value + 1 + element.Name.Length));
-					elementInfo.jIG(element.Name.Trim());
+					elementInfo.SetNameRange(new TextSnapshotRange(snapshotOffset.Snapshot, element.StartOffset.Value + 1, element.StartOffset.Value + 1 + element.Name.Length));
+					elementInfo.SetName(element.Name.Trim());
 
 					#region Process Attributes
 
@@ -93,7 +93,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 								string attributeName = attribute.Name.Trim();
 								ElementName attributeInfo = new ElementName();
 								attributeInfo.SetNameRange(new TextSnapshotRange(snapshotOffset.Snapshot, attribute.StartOffset.Value, attribute.StartOffset.Value + attributeName.Length));
-								elementInfo.pF().Add(attributeInfo);
+								elementInfo.GetAttributes().Add(attributeInfo);
 
 								// Search for a namespace declaration
 								if (attributeName.StartsWith("xmlns", StringComparison.Ordinal)) {
@@ -108,7 +108,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 					if (element.EndTag != null) {
 						if ((element.EndTag.StartOffset != null) && (element.EndTag.EndOffset != null))
-							elementInfo.jIN(new TextSnapshotRange(snapshotOffset.Snapshot, element.EndTag.StartOffset.Value, element.EndTag.EndOffset.Value));
+							elementInfo.SetEndTagRange(new TextSnapshotRange(snapshotOffset.Snapshot, element.EndTag.StartOffset.Value, element.EndTag.EndOffset.Value));
 					}
 
 					list.Add(elementInfo);
@@ -160,7 +160,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							// when the names match. Both are then discarded, because the element
 							// is closed before the cursor.
 							if (removeStack.Count > 0) {
-								if (removeStack.Peek() == startTagElementInfo.NIk().Text.Trim()) {
+								if (removeStack.Peek() == startTagElementInfo.GetNameRange().Text.Trim()) {
 									removeStack.Pop();
 									continue;
 								}
@@ -199,10 +199,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				// The first tokenizer entry is translated into the AST snapshot so that its
 				// offsets can be compared with the AST entries. AST entries that start at or after
 				// it overlap the tokenizer's view of the hierarchy.
-				TextSnapshotRange tokenListStartRange = tokenList[0].NIk().TranslateTo(astSnapshot, TextRangeTrackingModes.Default);
+				TextSnapshotRange tokenListStartRange = tokenList[0].GetNameRange().TranslateTo(astSnapshot, TextRangeTrackingModes.Default);
 				int resultListIndex = 0;
 				for (; (resultListIndex < result.Count); resultListIndex++) {
-					if (result[resultListIndex].NIk().StartOffset >= tokenListStartRange.StartOffset)
+					if (result[resultListIndex].GetNameRange().StartOffset >= tokenListStartRange.StartOffset)
 						break;
 				}
 				if (resultListIndex < result.Count) {
@@ -214,8 +214,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						// The tokenizer entries are paired with the overlapping AST entries by
 						// position. Each tokenizer entry takes the AST node and end tag range,
 						// which the partial tokenizer scan cannot supply.
-						tokenList[i - resultListIndex].XP(result[i].Dp());
-						tokenList[i - resultListIndex].jIN(result[i].Dz());
+						tokenList[i - resultListIndex].SetAstNode(result[i].GetAstNode());
+						tokenList[i - resultListIndex].SetEndTagRange(result[i].GetEndTagRange());
 					}
 
 					// The overlapping AST entries are removed so that each element appears only
@@ -278,7 +278,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 				ElementName attributeInfo = new ElementName();
 				attributeInfo.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
-				elementInfo.pF().Add(attributeInfo);
+				elementInfo.GetAttributes().Add(attributeInfo);
 				if (attributeName.StartsWith("xmlns", StringComparison.Ordinal)) {
 					// The reader looks ahead to the attribute value, then walks back to the saved
 					// offset. The finally block restores the position even if reading throws, so
@@ -305,11 +305,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			// When no element name token was found, the name range collapses to an empty range at
 			// the end of the stopping token.
 			if (reader.Token.Id == 12009) {
-				elementInfo.SI8(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
+				elementInfo.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
 				reader.GoToPreviousTokenWithId(12007);
 			}
 			else
-				elementInfo.SI8(new TextSnapshotRange(reader.Snapshot, reader.Token.EndOffset));
+				elementInfo.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.EndOffset));
 
 			return elementInfo;
 		}
