@@ -16,7 +16,7 @@ namespace QuaneniaSoftware.Internal
 		/// <summary>
 		/// This must match the element node id the parser assigns.
 		/// </summary>
-		private const int ElementNodeId = 15004;
+		private const int ElementNodeId = XmlAstNodeId.Element;
 
 		private static OutliningNodeDefinition elementDefinition;
 		private static OutliningNodeDefinition topLevelElementDefinition;

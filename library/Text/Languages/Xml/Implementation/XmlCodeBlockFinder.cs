@@ -22,9 +22,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// <returns>A <see cref="TextSnapshotRange"/>.</returns>
 		protected override TextSnapshotRange GetSnapshotRange(TextSnapshotRange searchSnapshotRange, IAstNode astNode, TextSnapshotRange astNodeSnapshotRange)
 		{
-			// Only nodes with Id 15004 that are also Element instances get name or attribute
+			// Only element nodes that are also Element instances get name or attribute
 			// narrowing; everything else uses the base behaviour.
-			if ((astNode == null) || (astNode.Id != 15004))
+			if ((astNode == null) || (astNode.Id != XmlAstNodeId.Element))
 				return base.GetSnapshotRange(searchSnapshotRange, astNode, astNodeSnapshotRange);
 
 			var element = astNode as Element;

@@ -457,7 +457,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
                         var tokenId = token.Id;
                         // These token ids mark a position where the "=" value part already
                         // follows, so only the bare attribute name is inserted.
-                        if ((tokenId == 12010) || (tokenId == 12013)) {
+                        if ((tokenId == XmlTokenId.AttributeName) || (tokenId == XmlTokenId.AttributeValueStart)) {
                             includeCompletionEnd = false;
                         }
                     }

@@ -3,6 +3,7 @@ using QuaneniaSoftware.Internal;
 using QuaneniaSoftware.Text;
 using QuaneniaSoftware.Text.Lexing;
 using QuaneniaSoftware.Text.Languages.Xml.Implementation;
+using QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -63,15 +64,15 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 			// Only process appropriate nodes
 			switch (astNode.Id) {
-				case 15000:
-				case 15004:
-				case 15006:
+				case XmlAstNodeId.CompilationUnit:
+				case XmlAstNodeId.Element:
+				case XmlAstNodeId.ElementContent:
 					break;
 				default:
 					return;
 			}
 
-			bool isElement = (astNode.Id == 15004);
+			bool isElement = (astNode.Id == XmlAstNodeId.Element);
 			// An element is recorded only when its start lies before the cursor. The element the
 			// cursor sits in front of therefore does not count as an ancestor.
 			if ((isElement && (astNode.HasChildren)) &&
@@ -117,9 +118,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 			IAstNode childAstNode = astNode.FindChildNode(snapshotOffset.Offset);
 			if (childAstNode != null) {
-				// Below an element, the recursion only continues into child nodes with id 15006.
+				// Below an element, the recursion only continues into child nodes with id ElementContent.
 				// Other node kinds beneath an element never add ancestors.
-				if ((!isElement) || (childAstNode.Id == 15006))
+				if ((!isElement) || (childAstNode.Id == XmlAstNodeId.ElementContent))
 					BuildElementHierarchy(list, childAstNode, snapshotOffset);
 			}
 		}
@@ -145,14 +146,14 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			//     can result in an element context that is actually in the middle of the element hierarchy
 			List<XmlElementInfo> tokenList = new List<XmlElementInfo>();
 			Stack<string> removeStack = new Stack<string>();
-			while ((maxIterations-- > 0) && (reader.GoToPreviousTokenWithId(12015, 12008))) {
+			while ((maxIterations-- > 0) && (reader.GoToPreviousTokenWithId(XmlTokenId.Name, XmlTokenId.StartTagEnd))) {
 				var token = reader.Token;
 				if (token != null) {
 					// Check for the end of a start tag
-					if (reader.Token.Id == 12008) {
+					if (reader.Token.Id == XmlTokenId.StartTagEnd) {
 						// Check for an empty element tag
 						if (token.Length == 2) {
-							reader.GoToPreviousTokenWithId(12007);
+							reader.GoToPreviousTokenWithId(XmlTokenId.StartTagStart);
 						}
 						else {
 							XmlElementInfo startTagElementInfo = GetPartialElementInfo(reader);
@@ -176,7 +177,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 					}
 
 					// Otherwise it must be an end tag name
-					else if (reader.Token.Id == 12015) {
+					else if (reader.Token.Id == XmlTokenId.Name) {
 						removeStack.Push(reader.TokenText.Trim());
 					}
 				}
@@ -266,12 +267,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <param name="reader">The <see cref="ITextSnapshotReader"/> to use.</param>
 		/// <returns>A new <see cref="XmlElementInfo"/>.</returns>
 		private static XmlElementInfo GetPartialElementInfo(ITextSnapshotReader reader) {
-			int[] tokenIds = new int[] { 12010, 12009, 12007 };
+			int[] tokenIds = new int[] { XmlTokenId.AttributeName, XmlTokenId.StartTagName, XmlTokenId.StartTagStart };
 
 			XmlElementInfo elementInfo = new XmlElementInfo();
 
 			while (reader.GoToPreviousTokenWithId(tokenIds)) {
-				if (reader.Token.Id != 12010)
+				if (reader.Token.Id != XmlTokenId.AttributeName)
 					break;
 
 				string attributeName = reader.TokenText.Trim();
@@ -286,8 +287,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 					int currentOffset = reader.Offset;
 					string attributeValue = null;
 					try {
-						reader.GoToNextTokenWithId(12010, 12012, 12008);
-						if (reader.Token.Id == 12012)
+						reader.GoToNextTokenWithId(XmlTokenId.AttributeName, XmlTokenId.AttributeValueText, XmlTokenId.StartTagEnd);
+						if (reader.Token.Id == XmlTokenId.AttributeValueText)
 							attributeValue = reader.TokenText.Trim();
 					}
 					finally {
@@ -304,9 +305,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 			// When no element name token was found, the name range collapses to an empty range at
 			// the end of the stopping token.
-			if (reader.Token.Id == 12009) {
+			if (reader.Token.Id == XmlTokenId.StartTagName) {
 				elementInfo.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
-				reader.GoToPreviousTokenWithId(12007);
+				reader.GoToPreviousTokenWithId(XmlTokenId.StartTagStart);
 			}
 			else
 				elementInfo.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.EndOffset));
@@ -423,21 +424,21 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				switch (reader.Token.Id) {
 					case -1:
 					case 12000:
-					case 12001:
-					case 12002:
-					case 12003:
-					case 12004:
-					case 12005:
-					case 12007:
-					case 12016:
-					case 12019:
-					case 12022:
-					case 12028:
-					case 12030:
+					case XmlTokenId.Entity:
+					case XmlTokenId.Text:
+					case XmlTokenId.WhiteSpace:
+					case XmlTokenId.LoneEndTagStart:
+					case XmlTokenId.LoneStartTagStart:
+					case XmlTokenId.StartTagStart:
+					case XmlTokenId.EndTagStart:
+					case XmlTokenId.CommentStart:
+					case XmlTokenId.ProcessingInstructionStart:
+					case XmlTokenId.DocumentTypeStart:
+					case XmlTokenId.CDataStart:
 						context.Type = XmlContextType.Default;
-						// Inside a token with id 12002, the whole token is the initialization
+						// Inside a Text token, the whole token is the initialization
 						// range rather than the bare cursor offset.
-						if ((reader.Token.Id == 12002) && (!reader.IsAtTokenStart)) {
+						if ((reader.Token.Id == XmlTokenId.Text) && (!reader.IsAtTokenStart)) {
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						}
 						else if (reader.IsAtTokenStart) {
@@ -446,12 +447,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							// later scans begin from it.
 							IToken peekTargetToken = reader.PeekTokenReverse();
 							if (peekTargetToken != null) {
-								if (peekTargetToken.Id == 12005) {
+								if (peekTargetToken.Id == XmlTokenId.LoneStartTagStart) {
 									context.Type = XmlContextType.StartTagName;
 									context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, new TextRange(peekTargetToken.EndOffset, context.SnapshotOffset.Offset));
 									reader.ReadTokenReverse();
 								}
-								else if (peekTargetToken.Id == 12004) {
+								else if (peekTargetToken.Id == XmlTokenId.LoneEndTagStart) {
 									context.Type = XmlContextType.EndTagName;
 									context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, new TextRange(peekTargetToken.EndOffset, context.SnapshotOffset.Offset));
 									reader.ReadTokenReverse();
@@ -469,40 +470,40 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						}
 						break;
 
-					case 12015:
+					case XmlTokenId.Name:
 						context.Type = XmlContextType.EndTagName;
 						context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						break;
 
-					case 12017:
+					case XmlTokenId.TagEnd:
 						if (!reader.IsAtTokenStart)
 							break;
 
 						reader.ReadTokenReverse();
-						if ((reader.Token != null) && (reader.Token.Id == 12015)) {
+						if ((reader.Token != null) && (reader.Token.Id == XmlTokenId.Name)) {
 							context.Type = XmlContextType.EndTagName;
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						}
 						break;
 
-					case 12009:
+					case XmlTokenId.StartTagName:
 						context.Type = XmlContextType.StartTagName;
 						context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						break;
 
-					case 12010:
+					case XmlTokenId.AttributeName:
 						context.Type = XmlContextType.StartTagAttributeName;
 						context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						targetAttributeName = new ElementName();
 						targetAttributeName.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
 						break;
 
-					case 12013:
+					case XmlTokenId.AttributeValueStart:
 						if (!reader.IsAtTokenStart)
 							break;
 
 						reader.ReadTokenReverse();
-						if ((reader.Token == null) || (reader.Token.Id != 12010))
+						if ((reader.Token == null) || (reader.Token.Id != XmlTokenId.AttributeName))
 							break;
 
 						context.Type = XmlContextType.StartTagAttributeName;
@@ -511,30 +512,30 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						targetAttributeName.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
 						break;
 
-					case 12012:
-					case 12014:
-						if (reader.Token.Id == 12014) {
+					case XmlTokenId.AttributeValueText:
+					case XmlTokenId.AttributeValueEnd:
+						if (reader.Token.Id == XmlTokenId.AttributeValueEnd) {
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.StartOffset);
-							// The reader moves back onto the token with id 12012 when it directly
+							// The reader moves back onto the AttributeValueText token when it directly
 							// precedes the cursor token, so the value range comes from it.
-							if (reader.PeekTokenReverse().Id == 12012) {
+							if (reader.PeekTokenReverse().Id == XmlTokenId.AttributeValueText) {
 								reader.GoToPreviousToken();
 							}
 						}
 
-						if (reader.Token.Id == 12012) {
+						if (reader.Token.Id == XmlTokenId.AttributeValueText) {
 							reader.GoToCurrentTokenStart();
 							// The value range is clipped to the current line, so a value that has
 							// not been closed does not extend the range across later lines.
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.StartOffset, Math.Min(reader.Token.EndOffset, reader.SnapshotLine.EndOffset));
 						}
 						// Two steps back from the value are expected to reach the attribute name,
-						// with an extra step when a token with id 12006 lies in between. If no
+						// with an extra step when a StartTagText token lies in between. If no
 						// name is found, the context is recorded as an uncaptured value.
 						if ((reader.GoToPreviousToken()) && (reader.GoToPreviousToken())) {
-							if (reader.Token.Id == 12006)
+							if (reader.Token.Id == XmlTokenId.StartTagText)
 								reader.GoToPreviousToken();
-							if (reader.Token.Id == 12010) {
+							if (reader.Token.Id == XmlTokenId.AttributeName) {
 								targetAttributeName = new ElementName();
 								targetAttributeName.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
 							}
@@ -542,20 +543,20 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						context.Type = (targetAttributeName != null ? XmlContextType.StartTagAttributeValue : XmlContextType.AttributeValueNotCaptured);
 						break;
 
-					case 12006:
-					case 12008:
+					case XmlTokenId.StartTagText:
+					case XmlTokenId.StartTagEnd:
 						flag = true;
 						// Here a flag records whether the cursor follows an attribute name or a
-						// token with id 12006. When it does not, the position counts as other
+						// StartTagText token. When it does not, the position counts as other
 						// start-tag content instead of an attribute name.
-						if ((reader.Token.Id == 12006) && (reader.IsAtTokenStart)) {
-							if (reader.PeekTokenReverse().Id != 12010)
+						if ((reader.Token.Id == XmlTokenId.StartTagText) && (reader.IsAtTokenStart)) {
+							if (reader.PeekTokenReverse().Id != XmlTokenId.AttributeName)
 								flag = false;
 						}
-						else if (reader.Token.Id == 12008) {
+						else if (reader.Token.Id == XmlTokenId.StartTagEnd) {
 							switch (reader.PeekTokenReverse().Id) {
-								case 12006:
-								case 12010:
+								case XmlTokenId.StartTagText:
+								case XmlTokenId.AttributeName:
 									break;
 								default:
 									flag = false;
@@ -563,17 +564,17 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							}
 						}
 						reader.GoToPreviousToken();
-						if (reader.Token.Id == 12007) {
+						if (reader.Token.Id == XmlTokenId.StartTagStart) {
 							context.Type = XmlContextType.StartTagName;
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.EndOffset, context.SnapshotOffset.Offset);
 						}
-						else if ((reader.Token.Id == 12009) && (context.SnapshotOffset.Offset == reader.Token.EndOffset)) {
+						else if ((reader.Token.Id == XmlTokenId.StartTagName) && (context.SnapshotOffset.Offset == reader.Token.EndOffset)) {
 							context.Type = XmlContextType.StartTagName;
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						}
 						else if (flag) {
 							context.Type = XmlContextType.StartTagAttributeName;
-							if (reader.Token.Id == 12010) {
+							if (reader.Token.Id == XmlTokenId.AttributeName) {
 								context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 								targetAttributeName = new ElementName();
 								targetAttributeName.SetNameRange(new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange));
@@ -590,21 +591,21 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 					default:
 						switch (reader.Token.LexicalStateId) {
-							case 1:
+							case XmlLexicalStateId.Default:
 								if (reader.IsAtSnapshotEnd) {
 									context.Type = XmlContextType.Default;
 									context.InitializationSnapshotRange = new TextSnapshotRange(context.SnapshotOffset);
 								}
 								break;
 
-							case 2:
-							case 3:
-							case 4:
-								// Tokens in lexical states 2 to 4 are classified by the previous
+							case XmlLexicalStateId.StartTag:
+							case XmlLexicalStateId.StartTagAttributeDoubleQuoteValue:
+							case XmlLexicalStateId.StartTagAttributeSingleQuoteValue:
+								// Tokens in the start tag and attribute value states are classified by the previous
 								// token. A start tag opener means the name is being typed;
 								// anything else means an attribute name.
 								reader.GoToPreviousToken();
-								if (reader.Token.Id == 12007)
+								if (reader.Token.Id == XmlTokenId.StartTagStart)
 									context.Type = XmlContextType.StartTagName;
 								else
 									context.Type = XmlContextType.StartTagAttributeName;
@@ -649,11 +650,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 				(xmlContextType == XmlContextType.StartTagOther)) {
 				if (reader.Token == null)
 					targetElementInfo = GetPartialElementInfo(reader);
-				else if (reader.Token.Id != 12005) {
+				else if (reader.Token.Id != XmlTokenId.LoneStartTagStart) {
 					// The reader moves forward to the end of the tag so that GetPartialElementInfo
 					// can collect every attribute while scanning backward.
-					if (reader.Token.Id != 12008)
-						reader.GoToNextTokenWithId(12008, 12011);
+					if (reader.Token.Id != XmlTokenId.StartTagEnd)
+						reader.GoToNextTokenWithId(XmlTokenId.StartTagEnd, XmlTokenId.EmptyElementEnd);
 					targetElementInfo = GetPartialElementInfo(reader);
 				}
 			}

@@ -25,7 +25,7 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	{
 		return;
 	}
-	else if (token.Id != 12008)
+	else if (token.Id != XmlTokenId.StartTagEnd)
 	{
 		return;
 	}
@@ -33,16 +33,16 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	{
 		string text1 = null;
 		bool flag2 = false;
-		// Walks back to the nearest token with id 12009 and keeps its trimmed text; a 12007 token
+		// Walks back to the nearest StartTagName token and keeps its trimmed text; a StartTagStart token
 		// reached first ends the method with nothing inserted.
 		while (reader.GoToPreviousToken())
 		{
 			int tokenId = reader.Token.Id;
-			if (tokenId == 12007)
+			if (tokenId == XmlTokenId.StartTagStart)
 			{
 				return;
 			}
-			if (tokenId == 12009)
+			if (tokenId == XmlTokenId.StartTagName)
 			{
 				text1 = reader.TokenText.Trim();
 				flag2 = true;
@@ -78,7 +78,7 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 {
 	int offset = reader.Offset;
 	IToken token = reader.ReadTokenReverse();
-	if (token != null && token.Id == 12006 && reader.TokenText.EndsWith("/"))
+	if (token != null && token.Id == XmlTokenId.StartTagText && reader.TokenText.EndsWith("/"))
 	{
 		// Completes a tag ending in a slash by appending the closing bracket at the caret.
 		reader.Snapshot.Document.InsertText(TextChangeTypes.AutoComplete, offset, ">");
@@ -91,14 +91,14 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	if (reader.Token != null)
 	{
 		int num2 = reader.Token.Id;
-		if ((num2 == 12007) || (num2 == 12011) || (num2 == 12015))
+		if ((num2 == XmlTokenId.StartTagStart) || (num2 == XmlTokenId.EmptyElementEnd) || (num2 == XmlTokenId.Name))
 		{
 			flag3 = false;
 		}
 	}
-	// When the reader is not already on a 12007, 12011 or 12015 token, it scans forward; finding
+	// When the reader is not already on a StartTagStart, EmptyElementEnd or Name token, it scans forward; finding
 	// none means no end tag follows.
-	if (flag3 && !reader.GoToNextTokenWithId(new int[] {12007, 12015, 12011}))
+	if (flag3 && !reader.GoToNextTokenWithId(new int[] {XmlTokenId.StartTagStart, XmlTokenId.Name, XmlTokenId.EmptyElementEnd}))
 	{
 		return true;
 	}
@@ -106,11 +106,11 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	{
 		return false;
 	}
-	if (reader.Token.Id != 12015)
+	if (reader.Token.Id != XmlTokenId.Name)
 	{
 		return false;
 	}
-	// A following 12015 token with different text counts as missing, so a differently named
+	// A following Name token with different text counts as missing, so a differently named
 	// closing tag does not block insertion.
 	return (reader.TokenText != text);
 }
@@ -210,18 +210,18 @@ public void AutoComplete(IEditorView view)
 		IToken token1 = reader1.Token;
 		if (token1 != null)
 		{
-			// Lexical state 1 handles the 12008 path; state 2 handles only 12006 tokens; other
+			// The Default lexical state handles the StartTagEnd path; StartTag handles only StartTagText tokens; other
 			// states insert nothing.
 			switch (token1.LexicalStateId)
 			{
-				case 1:
+				case XmlLexicalStateId.Default:
 				{
 					this.autoCompleteEndTagExpectEqual(view, reader1);
 					break;
 				}
-				case 2:
+				case XmlLexicalStateId.StartTag:
 				{
-					if (token1.Id == 12006)
+					if (token1.Id == XmlTokenId.StartTagText)
 					{
 						this.autoCompleteEndTagRegular(view, reader1);
 					}

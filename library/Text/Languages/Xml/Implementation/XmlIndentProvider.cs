@@ -33,7 +33,7 @@ void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor e
 		throw new ArgumentNullException("reader");
 	}
 	int index1 = reader.SnapshotLine.Index;
-	// Moving forward from the Enter position, only 12003 tokens may come before a 12016 token on
+	// Moving forward from the Enter position, only WhiteSpace tokens may come before an EndTagStart token on
 	// the same line; anything else, or leaving the line, returns false.
 	while (!reader.IsAtSnapshotEnd)
 	{
@@ -46,24 +46,24 @@ void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor e
 		{
 			return false;
 		}
-		else if (token1.Id == 12016)
+		else if (token1.Id == XmlTokenId.EndTagStart)
 		{
 			break;
 		}
-		else if (token1.Id == 12003)
+		else if (token1.Id == XmlTokenId.WhiteSpace)
 		{
 			reader.GoToNextToken();
 			continue;
 		}
 		return false;
 	}
-	// Reaching the end of the snapshot means no 12016 token follows.
+	// Reaching the end of the snapshot means no EndTagStart token follows.
 	if (reader.IsAtSnapshotEnd)
 	{
 		return false;
 	}
-	// Steps back from the 12016 token and scans leftward across 12003 tokens; true only when a
-	// 12008 token on the same line comes first.
+	// Steps back from the EndTagStart token and scans leftward across WhiteSpace tokens; true only when a
+	// StartTagEnd token on the same line comes first.
 	reader.GoToPreviousToken();
 	while (!reader.IsAtSnapshotStart)
 	{
@@ -76,11 +76,11 @@ void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor e
 		{
 			return false;
 		}
-		else if (token2.Id == 12008)
+		else if (token2.Id == XmlTokenId.StartTagEnd)
 		{
 			return true;
 		}
-		else if (token2.Id == 12003)
+		else if (token2.Id == XmlTokenId.WhiteSpace)
 		{
 			reader.GoToPreviousToken();
 			continue;
@@ -195,20 +195,20 @@ public IndentMode Mode
 					}
 					switch (token1.Id)
 					{
-						// The first 12007 or 12016 token found going back fixes the base line; for
-						// example, a base line indented 4 with a one-character 12008 seen and tab
+						// The first StartTagStart or EndTagStart token found going back fixes the base line; for
+						// example, a base line indented 4 with a one-character StartTagEnd seen and tab
 						// size 4 gives 8.
-						case 12007:
-						case 12016:
+						case XmlTokenId.StartTagStart:
+						case XmlTokenId.EndTagStart:
 						{
 							nullable1 = reader1.SnapshotLine.Index;
 							break;
 						}
-						case 12008:
+						case XmlTokenId.StartTagEnd:
 						{
-							// Only a one-character 12008 token adds one tab size to the indent; a
+							// Only a one-character StartTagEnd token adds one tab size to the indent; a
 							// longer one sets the extra to 0. Because the scan runs backwards, the
-							// token nearest the offset sets the value unless a later-seen 12008
+							// token nearest the offset sets the value unless a later-seen StartTagEnd
 							// token replaces it.
 							num1 = token1.Length == 1 ? document1.TabSize : 0;
 							break;

@@ -21,8 +21,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// These ids must match the node ids the XML parser assigns; the switches below compare
 		/// against them instead of testing types first.
 		/// </summary>
-		private const int CompilationUnitNodeId = 15000;
-		private const int ElementNodeId = 15004;
+		private const int CompilationUnitNodeId = XmlAstNodeId.CompilationUnit;
+		private const int ElementNodeId = XmlAstNodeId.Element;
 
 		/// <summary>
 		/// Initializes a new instance of the <see cref="XmlNavigableSymbolProvider"/> class.

@@ -92,20 +92,20 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
             if (typedText == null)
                 return;
 
-            // This trigger fires only when the caret token is in lexical state 2, so the same
+            // This trigger fires only when the caret token is in the StartTag lexical state, so the same
             // character typed elsewhere does nothing.
             if (typedText == QuaneniaSoftware.Internal.StringLookup.SrK(1228)) {
                 QuaneniaSoftware.Text.Lexing.IToken token = editor.ActiveView.GetReader().Token;
-                if ((token != null) && (token.LexicalStateId == 2))
+                if ((token != null) && (token.LexicalStateId == XmlLexicalStateId.StartTag))
                     RequestCompletion(editor.ActiveView);
                 return;
             }
 
-            // This trigger accepts lexical states 1 and 2, unlike the one above, which accepts
-            // only state 2.
+            // This trigger accepts the Default and StartTag lexical states, unlike the one above, which accepts
+            // only StartTag.
             if (typedText == QuaneniaSoftware.Internal.StringLookup.SrK(772)) {
                 QuaneniaSoftware.Text.Lexing.IToken token = editor.ActiveView.GetReader().Token;
-                if ((token != null) && ((token.LexicalStateId == 1) || (token.LexicalStateId == 2)))
+                if ((token != null) && ((token.LexicalStateId == XmlLexicalStateId.Default) || (token.LexicalStateId == XmlLexicalStateId.StartTag)))
                     RequestCompletion(editor.ActiveView);
                 return;
             }
@@ -123,12 +123,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
             // the typed text.
             QuaneniaSoftware.Text.ITextSnapshotReader reader = editor.ActiveView.GetReader();
             char chr = reader.PeekCharacter();
-            // When the caret sits before a quote inside a token with id 12014, completion opens
+            // When the caret sits before a quote inside an AttributeValueEnd token, completion opens
             // only if the character just before the caret is the same quote. That is an empty pair
             // of matching quotes, such as an attribute value just opened.
             if ((chr == '"') || (chr == '\'')) {
                 QuaneniaSoftware.Text.Lexing.IToken token = reader.Token;
-                if ((token != null) && (token.Id == 12014)) {
+                if ((token != null) && (token.Id == XmlTokenId.AttributeValueEnd)) {
                     // This reads back one character, the character just before the caret.
                     if (reader.ReadCharacterReverse() == chr)
                         RequestCompletion(editor.ActiveView);
@@ -146,20 +146,20 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 return;
 
             QuaneniaSoftware.Text.Lexing.IToken currentToken = reader.Token;
-            // The caret token must have id 12006 or 12008. This moves the reader back one token to
+            // The caret token must be a StartTagText or StartTagEnd token. This moves the reader back one token to
             // check what precedes it.
-            if ((currentToken == null) || ((currentToken.Id != 12006) && (currentToken.Id != 12008)))
+            if ((currentToken == null) || ((currentToken.Id != XmlTokenId.StartTagText) && (currentToken.Id != XmlTokenId.StartTagEnd)))
                 return;
 
             QuaneniaSoftware.Text.Lexing.IToken previousToken = reader.ReadTokenReverse();
-            // The preceding token must be a one-character token with id 12010.
-            if ((previousToken == null) || (previousToken.Id != 12010) || (previousToken.Length != 1))
+            // The preceding token must be a one-character AttributeName token.
+            if ((previousToken == null) || (previousToken.Id != XmlTokenId.AttributeName) || (previousToken.Length != 1))
                 return;
 
-            // This only peeks, so the reader stays just after the id 12010 token for the forward
+            // This only peeks, so the reader stays just after the AttributeName token for the forward
             // reads below.
             previousToken = reader.PeekTokenReverse();
-            if ((previousToken == null) || (previousToken.Id != 12006))
+            if ((previousToken == null) || (previousToken.Id != XmlTokenId.StartTagText))
                 return;
 
             // The reader moves forward past the current token and, when whitespace follows the
@@ -170,8 +170,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 reader.ReadToken();
 
             QuaneniaSoftware.Text.Lexing.IToken nextToken = reader.PeekToken();
-            // Completion is requested only when the token that follows has id 12008 or 12010.
-            if ((nextToken != null) && ((nextToken.Id == 12008) || (nextToken.Id == 12010)))
+            // Completion is requested only when the token that follows is a StartTagEnd or AttributeName token.
+            if ((nextToken != null) && ((nextToken.Id == XmlTokenId.StartTagEnd) || (nextToken.Id == XmlTokenId.AttributeName)))
                 RequestCompletion(editor.ActiveView);
         }
 

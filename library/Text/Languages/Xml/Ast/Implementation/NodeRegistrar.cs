@@ -7,7 +7,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
     public class CDataSection : QuaneniaSoftware.Text.Parsing.Implementation.AstNodeBase {
         public override int Id {
             get {
-                return 15001;
+                return XmlAstNodeId.CDataSection;
             }
         }
 
@@ -18,7 +18,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
     public class Comment : QuaneniaSoftware.Text.Parsing.Implementation.AstNodeBase {
         public override int Id {
             get {
-                return 15002;
+                return XmlAstNodeId.Comment;
             }
         }
 
@@ -31,7 +31,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         private System.Collections.Generic.IList<QuaneniaSoftware.Text.Parsing.IAstNode> _nodes;
         public override int Id {
             get {
-                return 15000;
+                return XmlAstNodeId.CompilationUnit;
             }
         }
 
@@ -75,7 +75,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         private System.Collections.Generic.IList<QuaneniaSoftware.Text.Parsing.IAstNode> _nodes;
         public override int Id {
             get {
-                return 15003;
+                return XmlAstNodeId.Declaration;
             }
         }
 
@@ -125,7 +125,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         private string _name;
         public override int Id {
             get {
-                return 15004;
+                return XmlAstNodeId.Element;
             }
         }
 
@@ -204,7 +204,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Ast.Implementation {
         private string _textValue;
         public override int Id {
             get {
-                return 15005;
+                return XmlAstNodeId.ElementAttribute;
             }
         }
 
