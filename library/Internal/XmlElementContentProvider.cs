@@ -23,7 +23,7 @@ namespace QuaneniaSoftware.Internal {
         /// <summary>
         /// Set by the constructor and read without a null check in GetHtmlSnippet.
         /// </summary>
-        private IXmlContext context; // Type: QuaneniaSoftware.Text.Languages.Xml.IXmlContext
+        private IXmlContext context;
 
         public TargetContentProvider(IHighlightingStyleRegistry styleRegistry, IXmlContext context) : base(styleRegistry, context.SchemaResolver) {
             this.context = context;
@@ -36,8 +36,8 @@ namespace QuaneniaSoftware.Internal {
             if ((context.TargetAttribute == null)) {
                 return null;
             }
-            StringBuilder stringBuilder1 = new StringBuilder();
-            stringBuilder1.Append(StringLookup.SrK(1234) + HtmlContentProvider.GetKeywordForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
+            StringBuilder builder = new StringBuilder();
+            builder.Append(StringLookup.SrK(1234) + HtmlContentProvider.GetKeywordForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
                 + SR.GetString(SRName.IntelliPromptPopupContentAttribute) + StringLookup.SrK(1288) + HtmlContentProvider.Escape(context.TargetAttribute.Name) + StringLookup.SrK(1314));
             // The attribute's own namespace takes priority. The parent element's namespace is
             // shown only when the attribute has none.
@@ -45,24 +45,24 @@ namespace QuaneniaSoftware.Internal {
                 // With no prefix only the namespace URI is shown; otherwise the prefix is written
                 // before the escaped namespace.
                 if (String.IsNullOrEmpty(context.TargetAttribute.NamespacePrefix)) {
-                    stringBuilder1.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
+                    builder.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
                         + SR.GetString(SRName.IntelliPromptPopupContentNamespace) + StringLookup.SrK(1228) + HtmlContentProvider.Escape(context.TargetAttribute.Namespace) + StringLookup.SrK(1408));
                 }
                 else {
-                    stringBuilder1.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
+                    builder.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
                         + SR.GetString(SRName.IntelliPromptPopupContentNamespace) + StringLookup.SrK(1228) + HtmlContentProvider.Escape(context.TargetAttribute.NamespacePrefix)
                         + StringLookup.SrK(1380) + HtmlContentProvider.Escape(context.TargetAttribute.Namespace) + StringLookup.SrK(1388));
                 }
             }
             else if (((context.TargetElement != null)
                         && (! String.IsNullOrEmpty(context.TargetElement.Namespace)))) {
-                stringBuilder1.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
+                builder.Append(StringLookup.SrK(1326) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
                     + SR.GetString(SRName.IntelliPromptPopupContentNamespace) + StringLookup.SrK(1228) + HtmlContentProvider.Escape(context.TargetElement.Namespace) + StringLookup.SrK(1408));
             }
             // Schema documentation is added only when the attribute resolved to a schema
             // attribute, and after the namespace line.
             if ((context.TargetAttribute.SchemaAttribute != null)) {
-                this.AppendDocumentation(stringBuilder1, context.TargetAttribute.SchemaAttribute);
+                this.AppendDocumentation(builder, context.TargetAttribute.SchemaAttribute);
             }
             if ((context.TargetElement != null)) {
                 string prefixHtml;
@@ -77,11 +77,11 @@ namespace QuaneniaSoftware.Internal {
                     prefixHtml = StringLookup.SrK(1234) + HtmlContentProvider.GetNeutralForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
                         + HtmlContentProvider.Escape(context.TargetElement.NamespacePrefix + StringLookup.SrK(754)) + StringLookup.SrK(1408);
                 }
-                stringBuilder1.Append(StringLookup.SrK(1426) + SR.GetString(SRName.IntelliPromptPopupContentParentElement) + StringLookup.SrK(1228) + prefixHtml
+                builder.Append(StringLookup.SrK(1426) + SR.GetString(SRName.IntelliPromptPopupContentParentElement) + StringLookup.SrK(1228) + prefixHtml
                     + StringLookup.SrK(1234) + ContentProviderBase.ResolveXmlNameColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278)
                     + HtmlContentProvider.Escape(context.TargetElement.Name) + StringLookup.SrK(1408));
             }
-            return stringBuilder1.ToString();
+            return builder.ToString();
         }
     }
 
@@ -121,9 +121,9 @@ namespace QuaneniaSoftware.Internal {
     internal abstract class ContentProviderBase : IContentProvider
 	{
 
-        private Nullable<Color> backgroundColorHint; // Type: [System.Nullable`1[System.Drawing.Color]]
-        private IHighlightingStyleRegistry styleRegistry; // Type: [QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.Highlighting.IHighlightingStyleRegistry]
-        private IXmlSchemaResolver schemaResolver; // Type: [QuaneniaSoftware.Text.Languages.Xml.IXmlSchemaResolver]
+        private Nullable<Color> backgroundColorHint;
+        private IHighlightingStyleRegistry styleRegistry;
+        private IXmlSchemaResolver schemaResolver;
 
         public abstract string GetHtmlSnippet();
 
@@ -226,7 +226,7 @@ namespace QuaneniaSoftware.Internal {
     /// </summary>
     internal class NamespaceContentProvider : ContentProviderBase {
 
-        private String namespaceName; // Type: [System.String]
+        private String namespaceName;
         private String prefix;
 	
         /// <summary>
@@ -250,7 +250,7 @@ namespace QuaneniaSoftware.Internal {
     /// </summary>
     internal class AttributeSchemaContentProvider : ContentProviderBase {
 
-        private System.Xml.Schema.XmlSchemaAttribute attribute; // Type: [System.Xml.Schema.XmlSchemaAttribute]
+        private System.Xml.Schema.XmlSchemaAttribute attribute;
 	
         public AttributeSchemaContentProvider(IHighlightingStyleRegistry styleRegistry, IXmlSchemaResolver schemaResolver, System.Xml.Schema.XmlSchemaAttribute attribute) : base(styleRegistry, schemaResolver) {
 			// A null attribute is rejected here so GetHtmlSnippet can use it without checks.
@@ -282,7 +282,7 @@ namespace QuaneniaSoftware.Internal {
     /// </summary>
     internal class ElementSchemaContentProvider : ContentProviderBase {
 
-        private System.Xml.Schema.XmlSchemaElement element; // Type: [System.Xml.Schema.XmlSchemaElement]
+        private System.Xml.Schema.XmlSchemaElement element;
 	
         public ElementSchemaContentProvider(IHighlightingStyleRegistry styleRegistry, IXmlSchemaResolver schemaResolver, System.Xml.Schema.XmlSchemaElement element) : base(styleRegistry, schemaResolver) {
 			// A null element is rejected here so GetHtmlSnippet can use it without checks.

@@ -35,8 +35,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
                 // Walks the hierarchy from the innermost element outward, so the first element
                 // without an end tag is the one closed; later unclosed ancestors are skipped by
                 // the break below.
-                for (int i2 = context.ElementHierarchy.Count - 1; i2 >= 0; i2--) {
-                    var element = context.ElementHierarchy[i2];
+                for (int i = context.ElementHierarchy.Count - 1; i >= 0; i--) {
+                    var element = context.ElementHierarchy[i];
                     if (element != null) {
                         // An element whose end tag range already has a value is closed and is
                         // passed over.
@@ -188,7 +188,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
         /// <param name="context">The <see cref="IXmlContext"/> at the current selection.</param>
         /// <param name="insertPrefix">A string to insert before the completion text.</param>
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Microsoft.Globalization", "CA1303:Do not pass literals as localized parameters", MessageId = "QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.Implementation.CompletionItem.#ctor(System.String,QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.IImageSourceProvider,QuaneniaSoftware.Windows.Controls.SyntaxEditor.IntelliPrompt.IContentProvider,System.String,System.String)")]
-        private static void AddElementCompletionItem(Dictionary<string, ICompletionItem> completionItems, IHighlightingStyleRegistry highlightingStyleRegistry, IXmlContext context, string insertPrefix) {
+        private static void AddCDataCompletionItem(Dictionary<string, ICompletionItem> completionItems, IHighlightingStyleRegistry highlightingStyleRegistry, IXmlContext context, string insertPrefix) {
             completionItems["CDATA"] = new CompletionItem(
                 text: "CDATA",
                 imageSourceProvider: new CommonImageSourceProvider(CommonImageKind.ElementXmlData),
@@ -263,7 +263,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
                 var contentType = schemaElement != null ? XmlSchemaResolver.GetSchemaElementContentType(schemaElement) : XmlSchemaContentType.Mixed;
                 // CDATA is offered only where text is allowed, that is text-only or mixed content.
                 if ((contentType == XmlSchemaContentType.TextOnly) || (contentType == XmlSchemaContentType.Mixed)) {
-                    AddElementCompletionItem(completionItems, highlightingStyleRegistry, context, insertPrefix);
+                    AddCDataCompletionItem(completionItems, highlightingStyleRegistry, context, insertPrefix);
                 }
             }
 

@@ -16,8 +16,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 	public class XmlEndTagAutoCompleter
 		: IXmlEndTagAutoCompleter
 	{
-// methods
-private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader reader)
+private void autoCompleteEndTagAfterStartTag(IEditorView view, ITextSnapshotReader reader)
 {
 	int offset = reader.Offset;
 	IToken token = reader.ReadTokenReverse();
@@ -31,8 +30,7 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	}
 	else if (token.Length == 1)
 	{
-		string text1 = null;
-		bool flag2 = false;
+		string tagName = null;
 		// Walks back to the nearest StartTagName token and keeps its trimmed text; a StartTagStart token
 		// reached first ends the method with nothing inserted.
 		while (reader.GoToPreviousToken())
@@ -44,15 +42,11 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 			}
 			if (tokenId == XmlTokenId.StartTagName)
 			{
-				text1 = reader.TokenText.Trim();
-				flag2 = true;
-			}
-			if (flag2)
-			{
+				tagName = reader.TokenText.Trim();
 				break;
 			}
 		}
-		if (text1 != null)
+		if (tagName != null)
 		{
 			// A closing tag is inserted only when the context has a target element; otherwise a
 			// slash is placed before the last character typed.
@@ -61,9 +55,9 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 				// Restores the caret offset so the forward scan for an existing end tag starts
 				// after the typed character, not at the tag name found by the reverse walk.
 				reader.Offset = offset;
-				if (matchTagNameToStart(reader, text1))
+				if (matchTagNameToStart(reader, tagName))
 				{
-					reader.Snapshot.Document.InsertText(TextChangeTypes.AutoComplete, offset, "</" + text1 + ">", new TextChangeOptions { CheckReadOnly = true, RetainSelection = true });
+					reader.Snapshot.Document.InsertText(TextChangeTypes.AutoComplete, offset, "</" + tagName + ">", new TextChangeOptions { CheckReadOnly = true, RetainSelection = true });
 				}
 			}
 			else
@@ -74,7 +68,7 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	}
 }
 
-	private void autoCompleteEndTagRegular(IEditorView view, ITextSnapshotReader reader)
+	private void autoCompleteEmptyElementEnd(IEditorView view, ITextSnapshotReader reader)
 {
 	int offset = reader.Offset;
 	IToken token = reader.ReadTokenReverse();
@@ -87,18 +81,18 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 
 	private static bool isNextEndTagMissing(ITextSnapshotReader reader, string text)
 {
-	bool flag3 = true;
+	bool scanForward = true;
 	if (reader.Token != null)
 	{
-		int num2 = reader.Token.Id;
-		if ((num2 == XmlTokenId.StartTagStart) || (num2 == XmlTokenId.EmptyElementEnd) || (num2 == XmlTokenId.Name))
+		int tokenId = reader.Token.Id;
+		if ((tokenId == XmlTokenId.StartTagStart) || (tokenId == XmlTokenId.EmptyElementEnd) || (tokenId == XmlTokenId.Name))
 		{
-			flag3 = false;
+			scanForward = false;
 		}
 	}
 	// When the reader is not already on a StartTagStart, EmptyElementEnd or Name token, it scans forward; finding
 	// none means no end tag follows.
-	if (flag3 && !reader.GoToNextTokenWithId(new int[] {XmlTokenId.StartTagStart, XmlTokenId.Name, XmlTokenId.EmptyElementEnd}))
+	if (scanForward && !reader.GoToNextTokenWithId(new int[] {XmlTokenId.StartTagStart, XmlTokenId.Name, XmlTokenId.EmptyElementEnd}))
 	{
 		return true;
 	}
@@ -121,58 +115,56 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 	{
 		return true;
 	}
-	ICodeDocument document1 = reader.Snapshot.Document as ICodeDocument;
-	if (document1 == null)
+	ICodeDocument document = reader.Snapshot.Document as ICodeDocument;
+	if (document == null)
 	{
 		return false;
 	}
-	IXmlParseData data1 = document1.ParseData as IXmlParseData;
+	IXmlParseData parseData = document.ParseData as IXmlParseData;
 	// A missing parse result, or one built for an older snapshot, is waited for once through the
 	// ambient dispatcher when one exists; a result from an older snapshot is then used as is.
-	if ((data1 == null) || (data1.Snapshot != document1.CurrentSnapshot))
+	if ((parseData == null) || (parseData.Snapshot != document.CurrentSnapshot))
 	{
 		if (AmbientParseRequestDispatcherProvider.Dispatcher != null)
 		{
-			AmbientParseRequestDispatcherProvider.Dispatcher.WaitForParse(ParseRequest.GetParseHashKey(document1));
+			AmbientParseRequestDispatcherProvider.Dispatcher.WaitForParse(ParseRequest.GetParseHashKey(document));
 		}
-		data1 = document1.ParseData as IXmlParseData;
-		if (data1 == null)
+		parseData = document.ParseData as IXmlParseData;
+		if (parseData == null)
 		{
 			return false;
 		}
 	}
-	XmlContextFactory factory1 = new XmlContextFactory();
-	IXmlContext context1 = factory1.CreateContext(new TextSnapshotOffset(reader.Snapshot, offset));
-	if (context1.ElementHierarchy == null)
+	IXmlContext context = new XmlContextFactory().CreateContext(new TextSnapshotOffset(reader.Snapshot, offset));
+	if (context.ElementHierarchy == null)
 	{
 		return false;
 	}
-	IXmlElementContext context2 = System.Linq.Enumerable.LastOrDefault<IXmlElementContext>(context1.ElementHierarchy);
-	if (context2 == null)
+	IXmlElementContext element = System.Linq.Enumerable.LastOrDefault<IXmlElementContext>(context.ElementHierarchy);
+	if (element == null)
 	{
 		return false;
 	}
-	TextSnapshotRange? nullable1 = context2.EndTagSnapshotRange;
+	TextSnapshotRange? endTagRange = element.EndTagSnapshotRange;
 	// An innermost element with no end tag needs one, so insertion goes ahead.
-	if (nullable1 == null)
+	if (endTagRange == null)
 	{
 		return true;
 	}
-	if (!Method1(nullable1.Value, matchText))
+	if (!isEndTagNamed(endTagRange.Value, matchText))
 	{
 		return true;
 	}
 	// Walks outward from the parent; the first ancestor whose start tag name differs stops the
 	// search with false, and the first same-named ancestor lacking an end tag gives true.
-	for (int num1 = context1.ElementHierarchy.Count - 2; num1 >= 0; num1--)
+	for (int i = context.ElementHierarchy.Count - 2; i >= 0; i--)
 	{
-		context2 = context1.ElementHierarchy[num1];
-		TextSnapshotRange range1 = context2.StartTagNameSnapshotRange;
-		if (range1.Text != matchText)
+		element = context.ElementHierarchy[i];
+		if (element.StartTagNameSnapshotRange.Text != matchText)
 		{
 			return false;
 		}
-		if (context2.EndTagSnapshotRange == null)
+		if (element.EndTagSnapshotRange == null)
 		{
 			return true;
 		}
@@ -183,7 +175,7 @@ private void autoCompleteEndTagExpectEqual(IEditorView view, ITextSnapshotReader
 {
 	return context.TargetElement != null;
 }
-	private static bool Method1(TextSnapshotRange value, string matchText)
+	private static bool isEndTagNamed(TextSnapshotRange value, string matchText)
 {
 	// Drops the first two characters and the last one before trimming, so the range must be longer
 	// than 3 to hold a name; 3 or fewer never matches.
@@ -200,30 +192,30 @@ public void AutoComplete(IEditorView view)
 	{
 		throw new ArgumentNullException("view");
 	}
-	ITextSnapshotReader reader1 = view.GetReader();
-	if (reader1 == null)
+	ITextSnapshotReader reader = view.GetReader();
+	if (reader == null)
 	{
 		return;
 	}
-	if (!reader1.IsAtSnapshotStart)
+	if (!reader.IsAtSnapshotStart)
 	{
-		IToken token1 = reader1.Token;
-		if (token1 != null)
+		IToken token = reader.Token;
+		if (token != null)
 		{
 			// The Default lexical state handles the StartTagEnd path; StartTag handles only StartTagText tokens; other
 			// states insert nothing.
-			switch (token1.LexicalStateId)
+			switch (token.LexicalStateId)
 			{
 				case XmlLexicalStateId.Default:
 				{
-					this.autoCompleteEndTagExpectEqual(view, reader1);
+					this.autoCompleteEndTagAfterStartTag(view, reader);
 					break;
 				}
 				case XmlLexicalStateId.StartTag:
 				{
-					if (token1.Id == XmlTokenId.StartTagText)
+					if (token.Id == XmlTokenId.StartTagText)
 					{
-						this.autoCompleteEndTagRegular(view, reader1);
+						this.autoCompleteEmptyElementEnd(view, reader);
 					}
 					break;
 				}

@@ -15,7 +15,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 	public class XmlIndentProvider :
 		IIndentProvider, IEditorDocumentTextChangeEventSink
 	{
-// methods
 void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor editor, EditorSnapshotChangedEventArgs e)
 {
 	this.OnDocumentTextChanged(editor, e);
@@ -26,31 +25,31 @@ void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor e
 	this.OnDocumentTextChanging(editor, e);
 }
 
-	private static bool addSelfClosingMemberTags(ITextSnapshotReader reader)
+	private static bool isBetweenStartAndEndTag(ITextSnapshotReader reader)
 {
 	if (reader == null)
 	{
 		throw new ArgumentNullException("reader");
 	}
-	int index1 = reader.SnapshotLine.Index;
+	int lineIndex = reader.SnapshotLine.Index;
 	// Moving forward from the Enter position, only WhiteSpace tokens may come before an EndTagStart token on
 	// the same line; anything else, or leaving the line, returns false.
 	while (!reader.IsAtSnapshotEnd)
 	{
-		IToken token1 = reader.Token;
-		if (token1 == null)
+		IToken token = reader.Token;
+		if (token == null)
 		{
 			return false;
 		}
-		else if (token1.StartPosition.Line != index1)
+		else if (token.StartPosition.Line != lineIndex)
 		{
 			return false;
 		}
-		else if (token1.Id == XmlTokenId.EndTagStart)
+		else if (token.Id == XmlTokenId.EndTagStart)
 		{
 			break;
 		}
-		else if (token1.Id == XmlTokenId.WhiteSpace)
+		else if (token.Id == XmlTokenId.WhiteSpace)
 		{
 			reader.GoToNextToken();
 			continue;
@@ -67,20 +66,20 @@ void IEditorDocumentTextChangeEventSink.NotifyDocumentTextChanged(SyntaxEditor e
 	reader.GoToPreviousToken();
 	while (!reader.IsAtSnapshotStart)
 	{
-		IToken token2 = reader.Token;
-		if (token2 == null)
+		IToken token = reader.Token;
+		if (token == null)
 		{
 			return false;
 		}
-		else if (token2.StartPosition.Line != index1)
+		else if (token.StartPosition.Line != lineIndex)
 		{
 			return false;
 		}
-		else if (token2.Id == XmlTokenId.StartTagEnd)
+		else if (token.Id == XmlTokenId.StartTagEnd)
 		{
 			return true;
 		}
-		else if (token2.Id == XmlTokenId.WhiteSpace)
+		else if (token.Id == XmlTokenId.WhiteSpace)
 		{
 			reader.GoToPreviousToken();
 			continue;
@@ -112,18 +111,18 @@ protected virtual void OnDocumentTextChanged(SyntaxEditor editor, EditorSnapshot
 	}
 	// The Enter change is read from the old snapshot at its first operation's start, so tokens
 	// reflect the line as it was before the break.
-	ITextChangeRangedOperation btu747 = (ITextChangeRangedOperation)e.TextChange.Operations[0];
-	ITextSnapshotReader reader1 = e.OldSnapshot.GetReader(btu747.StartOffset);
-	if (!addSelfClosingMemberTags(reader1))
+	ITextChangeRangedOperation operation = (ITextChangeRangedOperation)e.TextChange.Operations[0];
+	ITextSnapshotReader reader = e.OldSnapshot.GetReader(operation.StartOffset);
+	if (!isBetweenStartAndEndTag(reader))
 	{
 		return;
 	}
-	TextPosition position1 = btu747.StartPosition;
+	TextPosition position = operation.StartPosition;
 	// The closing tag is pushed onto a new line carrying the original line's indent, and the caret
 	// stays on the new inner line.
-	int amount1 = e.OldSnapshot.Lines[position1.Line].IndentAmount;
-	string text1 = StringHelper.GetIndentText(editor.Document.AutoConvertTabsToSpaces, editor.Document.TabSize, amount1);
-	editor.ActiveView.InsertSurroundingText(string.Empty, "\r\n" + text1);
+	int indentAmount = e.OldSnapshot.Lines[position.Line].IndentAmount;
+	string indentText = StringHelper.GetIndentText(editor.Document.AutoConvertTabsToSpaces, editor.Document.TabSize, indentAmount);
+	editor.ActiveView.InsertSurroundingText(string.Empty, "\r\n" + indentText);
 }
 
 	/// <summary>
@@ -164,15 +163,15 @@ public IndentMode Mode
 	}
 	else
 	{
-		ICodeDocument document1 = snapshotOffset.Snapshot.Document as ICodeDocument;
-		if (document1 == null)
+		ICodeDocument document = snapshotOffset.Snapshot.Document as ICodeDocument;
+		if (document == null)
 		{
 			return defaultAmount;
 		}
 		else
 		{
-			ITextSnapshotReader reader1 = snapshotOffset.Snapshot.GetReader(snapshotOffset.Offset);
-			if (reader1 == null)
+			ITextSnapshotReader reader = snapshotOffset.Snapshot.GetReader(snapshotOffset.Offset);
+			if (reader == null)
 			{
 				return defaultAmount;
 			}
@@ -180,20 +179,20 @@ public IndentMode Mode
 			{
 				// Starts at the current token's start so the token under the offset is not counted
 				// among the earlier tokens.
-				if (!reader1.IsAtTokenStart)
+				if (!reader.IsAtTokenStart)
 				{
-					reader1.GoToCurrentTokenStart();
+					reader.GoToCurrentTokenStart();
 				}
-				int? nullable1 = null;
-				int num1 = 0;
-				while (reader1.GoToPreviousToken())
+				int? baseLineIndex = null;
+				int extraIndent = 0;
+				while (reader.GoToPreviousToken())
 				{
-					IToken token1 = reader1.Token;
-					if (token1 == null)
+					IToken token = reader.Token;
+					if (token == null)
 					{
 						continue;
 					}
-					switch (token1.Id)
+					switch (token.Id)
 					{
 						// The first StartTagStart or EndTagStart token found going back fixes the base line; for
 						// example, a base line indented 4 with a one-character StartTagEnd seen and tab
@@ -201,7 +200,7 @@ public IndentMode Mode
 						case XmlTokenId.StartTagStart:
 						case XmlTokenId.EndTagStart:
 						{
-							nullable1 = reader1.SnapshotLine.Index;
+							baseLineIndex = reader.SnapshotLine.Index;
 							break;
 						}
 						case XmlTokenId.StartTagEnd:
@@ -210,23 +209,23 @@ public IndentMode Mode
 							// longer one sets the extra to 0. Because the scan runs backwards, the
 							// token nearest the offset sets the value unless a later-seen StartTagEnd
 							// token replaces it.
-							num1 = token1.Length == 1 ? document1.TabSize : 0;
+							extraIndent = token.Length == 1 ? document.TabSize : 0;
 							break;
 						}
 					}
-					if (nullable1 != null)
+					if (baseLineIndex != null)
 					{
 						break;
 					}
 				}
 				// With no such token before the offset, the caller's default is kept.
-				if (nullable1 == null)
+				if (baseLineIndex == null)
 				{
 					return defaultAmount;
 				}
 				else
 				{
-					return reader1.Snapshot.Lines[nullable1.Value].IndentAmount + num1;
+					return reader.Snapshot.Lines[baseLineIndex.Value].IndentAmount + extraIndent;
 				}
 			}
 		}

@@ -9,7 +9,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
     [SuppressMessage("Microsoft.Design", "CA1001:TypesThatOwnDisposableFieldsShouldBeDisposable")]
     public class XmlSyntaxLanguage : QuaneniaSoftware.Text.Implementation.SyntaxLanguage, QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorDocumentTextChangeEventSink {
 
-        // Fields
         private static QuaneniaSoftware.Products.AssemblyLicenseType mX;
 
         /// <summary>

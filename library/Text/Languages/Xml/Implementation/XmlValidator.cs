@@ -17,19 +17,16 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		
 		private IParseError CreateParseError(IParseRequest request, TextPosition position, string message)
 		{
-			bool shouldSubtractOffset = position.IsEmpty;
-			if (shouldSubtractOffset)
+			if (position.IsEmpty)
 			{
 				position = new TextPosition(0, 0, false);
 			}
 			TextPosition parserOffsetDelta = (request.TextBufferReader == null) ? TextPosition.Zero : request.TextBufferReader.PositionDelta;
-			shouldSubtractOffset = (parserOffsetDelta.Line > 0);
-			if (shouldSubtractOffset)
+			if (parserOffsetDelta.Line > 0)
 			{
 				position = new TextPosition(Math.Max(0, position.Line - parserOffsetDelta.Line), position.Character, false);
 			}
-			shouldSubtractOffset = (position.Line == 0 && parserOffsetDelta.Character > 0);
-			if (shouldSubtractOffset)
+			if (position.Line == 0 && parserOffsetDelta.Character > 0)
 			{
 				position = new TextPosition(position.Line, Math.Max(0, position.Character - parserOffsetDelta.Character), false);
 			}
@@ -65,13 +62,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 			{
 				NameTable nameTable = new NameTable();
 				XmlNamespaceManager namespaceManager = new XmlNamespaceManager(nameTable);
-				using (IEnumerator<KeyValuePair<string, string>> enumerator = schemaResolver.DefaultNamespacePrefixMappings.GetEnumerator())
+				foreach (KeyValuePair<string, string> entry in schemaResolver.DefaultNamespacePrefixMappings)
 				{
-					while (enumerator.MoveNext())
-					{
-						KeyValuePair<string, string> entry = enumerator.Current;
-						namespaceManager.AddNamespace(entry.Key, entry.Value);
-					}
+					namespaceManager.AddNamespace(entry.Key, entry.Value);
 				}
 				return new System.Xml.XmlParserContext(nameTable, namespaceManager, null, XmlSpace.Default);
 			}
@@ -82,7 +75,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		{
 			XmlReaderSettings readerSettings = new XmlReaderSettings();
 			readerSettings.ValidationType = ValidationType.None;
-			switch (this._mode)
+			switch (this.mode)
 			{
 			case XmlValidationMode.Schema:
 			case XmlValidationMode.SchemaWithDtd:
@@ -97,7 +90,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 				readerSettings.ValidationType = ValidationType.DTD;
 				break;
 			}
-			switch (this._mode)
+			switch (this.mode)
 			{
 			case XmlValidationMode.Schema:
 				readerSettings.DtdProcessing = DtdProcessing.Ignore;
@@ -146,11 +139,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		{
 			get
 			{
-				return this._mode;
+				return this.mode;
 			}
 			set
 			{
-				this._mode = value;
+				this.mode = value;
 			}
 		}
 		
@@ -191,8 +184,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 						settings.ValidationEventHandler += validationHandler;
 						System.Xml.XmlParserContext context = XmlValidator.CreateParserContext(request.Language);
 						string path = null;
-						XmlValidationMode mode = this._mode;
-						if (mode == XmlValidationMode.Dtd || mode == XmlValidationMode.SchemaWithDtd)
+						if (this.mode == XmlValidationMode.Dtd || this.mode == XmlValidationMode.SchemaWithDtd)
 						{
 							if (!string.IsNullOrEmpty(this.dtdPath))
 							{
@@ -309,7 +301,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		
 		public XmlValidator()
 		{
-			this._mode = XmlValidationMode.Schema;
+			this.mode = XmlValidationMode.Schema;
 			this.dtdPath = null;
 		}
 		
@@ -317,6 +309,6 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		
 		private string dtdPath;
 		
-		private XmlValidationMode _mode;
+		private XmlValidationMode mode;
 	}
 }
