@@ -31,8 +31,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// </returns>
 		protected override IParseData CreateParseData(IParseRequest request, IParserState state)
 		{
-			if (request == null) throw new ArgumentNullException(PropertyNames.Request);
-			if (state == null) throw new ArgumentNullException(PropertyNames.State);
+			if (request == null) throw new ArgumentNullException(ParameterNames.Request);
+			if (state == null) throw new ArgumentNullException(ParameterNames.State);
 
 			XmlParseData result = new XmlParseData();
 			// Any error from the grammar parse marks the document as not well-formed, and the
@@ -73,8 +73,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// <param name="state">The <see cref="IParserState"/> that resulted from the last parse operation.</param>
 		protected virtual void Validate(IParseRequest request, IParserState state)
 		{
-			if (request == null) throw new ArgumentNullException(PropertyNames.Request);
-			if (state == null) throw new ArgumentNullException(PropertyNames.State);
+			if (request == null) throw new ArgumentNullException(ParameterNames.Request);
+			if (state == null) throw new ArgumentNullException(ParameterNames.State);
 
 			// Without a text reader or a language no validator is looked up, and the parse stays
 			// well-formed.
