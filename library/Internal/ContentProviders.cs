@@ -156,13 +156,13 @@ namespace QuaneniaSoftware.Internal {
 			// simply lack a documentation section.
 			if ((this.GetSchemaResolver() != null))
 			{
-				string s = this.GetSchemaResolver().GetDocumentation(schemaAnnotated);
-				if (!String.IsNullOrEmpty(s))
+				string documentation = this.GetSchemaResolver().GetDocumentation(schemaAnnotated);
+				if (!String.IsNullOrEmpty(documentation))
 				{
 					stringBuilder.Append(StringLookup.SrK(1652) + HtmlContentProvider.GetCommentForegroundColor(this.GetHighlightingStyles()).ToWebColor() + StringLookup.SrK(1278));
 					// Documentation text from the schema is HTML-escaped so markup characters show
 					// literally inside the tooltip.
-					stringBuilder.Append(HtmlContentProvider.Escape(s));
+					stringBuilder.Append(HtmlContentProvider.Escape(documentation));
 					stringBuilder.Append(StringLookup.SrK(1408));
 				}
 			}

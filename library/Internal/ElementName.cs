@@ -22,9 +22,9 @@ namespace QuaneniaSoftware.Internal
 				{
 					// Only the first colon splits the text, so "a:b:c" gives prefix "a" and local
 					// name "b:c", both trimmed.
-					int num = text.IndexOf(":", StringComparison.Ordinal);
-					if (num != -1)
-						return text.Substring(num + 1).Trim();
+					int colonIndex = text.IndexOf(":", StringComparison.Ordinal);
+					if (colonIndex != -1)
+						return text.Substring(colonIndex + 1).Trim();
 					return text.Trim();
 				}
 				// Empty or null text has no local name.
@@ -47,9 +47,9 @@ namespace QuaneniaSoftware.Internal
 			string text;
 			if (((text = GetNameRange().Text) != null) && !(text.Length == 0))
 			{
-				int num = text.IndexOf(":", StringComparison.Ordinal);
-				if (num != -1)
-					return text.Substring(0, num).Trim();
+				int colonIndex = text.IndexOf(":", StringComparison.Ordinal);
+				if (colonIndex != -1)
+					return text.Substring(0, colonIndex).Trim();
 			}
 			// Text without a colon has no prefix. ":id" yields an empty prefix, not null.
 			return null;

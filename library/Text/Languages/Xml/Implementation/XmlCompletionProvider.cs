@@ -144,9 +144,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 
             if (simpleType.TypeCode == XmlTypeCode.Boolean) {
                 // Only the lowercase spellings are valid boolean literals, so only they are offered.
-                foreach (string lc in new string[] {"true", "false"}) {
-                    completionItems[lc] = new CompletionItem(
-                        text: lc,
+                foreach (string literal in new string[] {"true", "false"}) {
+                    completionItems[literal] = new CompletionItem(
+                        text: literal,
                         imageSourceProvider: new CommonImageSourceProvider(CommonImageKind.Enum)
                     );
                 }

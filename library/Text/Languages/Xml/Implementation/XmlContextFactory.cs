@@ -417,7 +417,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 		/// <returns>The target attribute, if any.</returns>
 		[SuppressMessage("Microsoft.Maintainability", "CA1502:AvoidExcessiveComplexity")]
 		private static ElementName UpdateContext(ITextSnapshotReader reader, SnapshotXmlContext context) {
-			bool flag;
+			bool isAttributePosition;
 			ElementName targetAttributeName = null;
 			// Try to figure out our attribute context
 			if (reader.Token != null) {
@@ -545,13 +545,13 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 
 					case XmlTokenId.StartTagText:
 					case XmlTokenId.StartTagEnd:
-						flag = true;
-						// Here a flag records whether the cursor follows an attribute name or a
+						isAttributePosition = true;
+						// Here isAttributePosition records whether the cursor follows an attribute name or a
 						// StartTagText token. When it does not, the position counts as other
 						// start-tag content instead of an attribute name.
 						if ((reader.Token.Id == XmlTokenId.StartTagText) && (reader.IsAtTokenStart)) {
 							if (reader.PeekTokenReverse().Id != XmlTokenId.AttributeName)
-								flag = false;
+								isAttributePosition = false;
 						}
 						else if (reader.Token.Id == XmlTokenId.StartTagEnd) {
 							switch (reader.PeekTokenReverse().Id) {
@@ -559,7 +559,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 								case XmlTokenId.AttributeName:
 									break;
 								default:
-									flag = false;
+									isAttributePosition = false;
 									break;
 							}
 						}
@@ -572,7 +572,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 							context.Type = XmlContextType.StartTagName;
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						}
-						else if (flag) {
+						else if (isAttributePosition) {
 							context.Type = XmlContextType.StartTagAttributeName;
 							if (reader.Token.Id == XmlTokenId.AttributeName) {
 								context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
