@@ -51,9 +51,9 @@ namespace QuaneniaSoftware.Internal
 			// type. The offset, the targets and the hierarchy are not compared.
 			if (x.InitializationSnapshotRange != InitializationSnapshotRange)
 				return false;
-			// The cast to object compares resolver instances by reference, so two equal-valued
-			// resolvers still count as different.
-			if ((object)x.SchemaResolver != (object)SchemaResolver)
+			// Resolver instances are compared by reference, so two equal-valued resolvers still
+			// count as different.
+			if (x.SchemaResolver != SchemaResolver)
 				return false;
 			return x.Type == Type;
 		}

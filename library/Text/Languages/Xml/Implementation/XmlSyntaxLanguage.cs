@@ -60,7 +60,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
         /// <param name="offset">The zero-based character position in the document at which the context will be obtained.</param>
         /// <returns>An <see cref="T:QuaneniaSoftware.Text.Languages.Xml.IXmlContext" /> instance.</returns>
         internal static QuaneniaSoftware.Text.Languages.Xml.IXmlContext CreateContextAt(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorView view, int offset) {
-            return new XmlContextFactory().CreateContext(new QuaneniaSoftware.Text.TextSnapshotOffset(((QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.ITextView)view).CurrentSnapshot, offset));
+            return new XmlContextFactory().CreateContext(new QuaneniaSoftware.Text.TextSnapshotOffset(view.CurrentSnapshot, offset));
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
         /// while typing never stack a second completion list.
         /// </summary>
         internal static void RequestCompletion(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IEditorView view) {
-            if (((QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.ITextView)view).SyntaxEditor.IntelliPrompt.Sessions.Contains(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.IntelliPromptSessionTypes.Completion))
+            if (view.SyntaxEditor.IntelliPrompt.Sessions.Contains(QuaneniaSoftware.UI.WinForms.Controls.SyntaxEditor.IntelliPrompt.IntelliPromptSessionTypes.Completion))
                 return;
             
             view.IntelliPrompt.RequestCompletionSession();
@@ -82,7 +82,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
                 return;
             // Only edits made through the active view are handled, so changes from other views or
             // programmatic sources never open a popup here.
-            if ((object)e.TextChange.Source != (object)editor.ActiveView)
+            if (e.TextChange.Source != editor.ActiveView)
                 return;
 
             string typedText = e.TypedText;
