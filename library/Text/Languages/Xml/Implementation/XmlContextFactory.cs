@@ -146,7 +146,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			//     can result in an element context that is actually in the middle of the element hierarchy
 			List<XmlElementInfo> tokenList = new List<XmlElementInfo>();
 			Stack<string> removeStack = new Stack<string>();
-			while ((maxIterations-- > 0) && (reader.GoToPreviousTokenWithId(XmlTokenId.Name, XmlTokenId.StartTagEnd))) {
+			while ((maxIterations-- > 0) && (reader.GoToPreviousTokenWithId(XmlTokenId.EndTagName, XmlTokenId.StartTagEnd))) {
 				var token = reader.Token;
 				if (token != null) {
 					// Check for the end of a start tag
@@ -177,7 +177,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 					}
 
 					// Otherwise it must be an end tag name
-					else if (reader.Token.Id == XmlTokenId.Name) {
+					else if (reader.Token.Id == XmlTokenId.EndTagName) {
 						removeStack.Push(reader.TokenText.Trim());
 					}
 				}
@@ -470,17 +470,17 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 						}
 						break;
 
-					case XmlTokenId.Name:
+					case XmlTokenId.EndTagName:
 						context.Type = XmlContextType.EndTagName;
 						context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						break;
 
-					case XmlTokenId.TagEnd:
+					case XmlTokenId.EndTagEnd:
 						if (!reader.IsAtTokenStart)
 							break;
 
 						reader.ReadTokenReverse();
-						if ((reader.Token != null) && (reader.Token.Id == XmlTokenId.Name)) {
+						if ((reader.Token != null) && (reader.Token.Id == XmlTokenId.EndTagName)) {
 							context.Type = XmlContextType.EndTagName;
 							context.InitializationSnapshotRange = new TextSnapshotRange(reader.Snapshot, reader.Token.TextRange);
 						}

@@ -85,14 +85,14 @@ private void autoCompleteEndTagAfterStartTag(IEditorView view, ITextSnapshotRead
 	if (reader.Token != null)
 	{
 		int tokenId = reader.Token.Id;
-		if ((tokenId == XmlTokenId.StartTagStart) || (tokenId == XmlTokenId.EmptyElementEnd) || (tokenId == XmlTokenId.Name))
+		if ((tokenId == XmlTokenId.StartTagStart) || (tokenId == XmlTokenId.EmptyElementEnd) || (tokenId == XmlTokenId.EndTagName))
 		{
 			scanForward = false;
 		}
 	}
-	// When the reader is not already on a StartTagStart, EmptyElementEnd or Name token, it scans forward; finding
+	// When the reader is not already on a StartTagStart, EmptyElementEnd or EndTagName token, it scans forward; finding
 	// none means no end tag follows.
-	if (scanForward && !reader.GoToNextTokenWithId(new int[] {XmlTokenId.StartTagStart, XmlTokenId.Name, XmlTokenId.EmptyElementEnd}))
+	if (scanForward && !reader.GoToNextTokenWithId(new int[] {XmlTokenId.StartTagStart, XmlTokenId.EndTagName, XmlTokenId.EmptyElementEnd}))
 	{
 		return true;
 	}
@@ -100,11 +100,11 @@ private void autoCompleteEndTagAfterStartTag(IEditorView view, ITextSnapshotRead
 	{
 		return false;
 	}
-	if (reader.Token.Id != XmlTokenId.Name)
+	if (reader.Token.Id != XmlTokenId.EndTagName)
 	{
 		return false;
 	}
-	// A following Name token with different text counts as missing, so a differently named
+	// A following EndTagName token with different text counts as missing, so a differently named
 	// closing tag does not block insertion.
 	return (reader.TokenText != text);
 }

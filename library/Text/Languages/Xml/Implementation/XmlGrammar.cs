@@ -46,9 +46,9 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			Terminal attributeValueText = CreateTerminal(XmlTokenId.AttributeValueText, "StartTagAttributeValueText", SRName.TerminalStartTagAttributeValueTextErrorAlias);
 			Terminal attributeValueStart = CreateTerminal(XmlTokenId.AttributeValueStart, "StartTagAttributeValueStartDelimiter", SRName.TerminalStartTagAttributeValueStartDelimiterErrorAlias);
 			Terminal attributeValueEnd = CreateTerminal(XmlTokenId.AttributeValueEnd, "StartTagAttributeValueEndDelimiter", SRName.TerminalStartTagAttributeValueEndDelimiterErrorAlias);
-			Terminal endTagName = CreateTerminal(XmlTokenId.Name, "EndTagText", SRName.TerminalEndTagTextErrorAlias);
+			Terminal endTagName = CreateTerminal(XmlTokenId.EndTagName, "EndTagText", SRName.TerminalEndTagTextErrorAlias);
 			Terminal endTagStart = CreateTerminal(XmlTokenId.EndTagStart, "EndTagStartDelimiter", SRName.TerminalEndTagStartDelimiterErrorAlias);
-			Terminal endTagEnd = CreateTerminal(XmlTokenId.TagEnd, "EndTagEndDelimiter", SRName.TerminalEndTagEndDelimiterErrorAlias);
+			Terminal endTagEnd = CreateTerminal(XmlTokenId.EndTagEnd, "EndTagEndDelimiter", SRName.TerminalEndTagEndDelimiterErrorAlias);
 			Terminal commentStart = CreateTerminal(XmlTokenId.CommentStart, "CommentStartDelimiter", SRName.TerminalCommentStartDelimiterErrorAlias);
 			Terminal commentText = CreateTerminal(XmlTokenId.CommentText, "CommentText", SRName.TerminalCommentTextErrorAlias);
 			Terminal commentEnd = CreateTerminal(XmlTokenId.CommentEnd, "CommentEndDelimiter", SRName.TerminalCommentEndDelimiterErrorAlias);
@@ -307,8 +307,8 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			
 			if (state.TokenReader.LookAheadToken.Id == XmlTokenId.EndTagStart) {
 				IToken nextToken = state.TokenReader.GetLookAheadToken(2);
-				if ((nextToken.Id == XmlTokenId.Name) || (nextToken.Id == XmlTokenId.TagEnd)) {
-					String tagName = (nextToken.Id == XmlTokenId.Name ? state.TokenReader.GetTokenText(nextToken).Trim() : null);
+				if ((nextToken.Id == XmlTokenId.EndTagName) || (nextToken.Id == XmlTokenId.EndTagEnd)) {
+					String tagName = (nextToken.Id == XmlTokenId.EndTagName ? state.TokenReader.GetTokenText(nextToken).Trim() : null);
 					IAstNode matchingOpenNode = null;
 					// The stack enumerates from most recent to oldest, so the nearest open element
 					// with this name is found first; a nameless end tag compares null against each
@@ -366,10 +366,10 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation {
 			
 			if (state.TokenReader.LookAheadToken.Id == XmlTokenId.EndTagStart) {
 				IToken nextToken = state.TokenReader.GetLookAheadToken(2);
-				if ((nextToken.Id == XmlTokenId.Name) || (nextToken.Id == XmlTokenId.TagEnd)) {
+				if ((nextToken.Id == XmlTokenId.EndTagName) || (nextToken.Id == XmlTokenId.EndTagEnd)) {
 					// A name matching the innermost open element means normal processing
 					// continues; a nameless end tag never matches.
-					if ((nextToken.Id == XmlTokenId.Name) && (context.ElementStack.Peek().Value == state.TokenReader.GetTokenText(nextToken).Trim()))
+					if ((nextToken.Id == XmlTokenId.EndTagName) && (context.ElementStack.Peek().Value == state.TokenReader.GetTokenText(nextToken).Trim()))
 						return true;
 	
 					// The top open element has no end tag of its own, so it is popped and reported

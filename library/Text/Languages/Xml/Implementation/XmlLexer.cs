@@ -62,16 +62,16 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 				case XmlTokenId.AttributeValueStart:
 				case XmlTokenId.AttributeValueEnd:
 				case XmlTokenId.EndTagStart:
-				case XmlTokenId.TagEnd:
+				case XmlTokenId.EndTagEnd:
 					return classificationTypeProvider.XmlDelimiter;
 				case XmlTokenId.StartTagName:
-				case XmlTokenId.Name:
+				case XmlTokenId.EndTagName:
 					return classificationTypeProvider.XmlName;
 				case XmlTokenId.AttributeName:
 					return classificationTypeProvider.XmlAttribute;
 				case XmlTokenId.AttributeValueText:
 					return classificationTypeProvider.XmlAttributeValue;
-				case XmlTokenId.Comment:
+				case XmlTokenId.CommentStart:
 				case XmlTokenId.CommentText:
 				case XmlTokenId.CommentEnd:
 					return classificationTypeProvider.XmlComment;
@@ -211,7 +211,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 				if (c == '<')
 				{
 					if (At("<!--"))
-						Add(XmlTokenId.Comment, 4, XmlLexicalStateId.Comment);
+						Add(XmlTokenId.CommentStart, 4, XmlLexicalStateId.Comment);
 					else if (At("<![CDATA["))
 						Add(XmlTokenId.CDataStart, 9, XmlLexicalStateId.CDataSection);
 					else if (At("<!DOCTYPE"))
@@ -317,11 +317,11 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 			{
 				char c = text[index];
 				if (c == '>')
-					Add(XmlTokenId.TagEnd, 1, XmlLexicalStateId.Default);
+					Add(XmlTokenId.EndTagEnd, 1, XmlLexicalStateId.Default);
 				else if (c == '<')
 					state = XmlLexicalStateId.Default;
 				else
-					Add(XmlTokenId.Name, RunLength(index, ch => (ch != '>') && (ch != '<')), XmlLexicalStateId.EndTag);
+					Add(XmlTokenId.EndTagName, RunLength(index, ch => (ch != '>') && (ch != '<')), XmlLexicalStateId.EndTag);
 			}
 
 			private void ScanUntil(string endDelimiter, int textId, int endId, int nextState)

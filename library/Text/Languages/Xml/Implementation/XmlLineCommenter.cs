@@ -72,7 +72,7 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 				{
 					switch (token.Id)
 					{
-						case XmlTokenId.Comment:
+						case XmlTokenId.CommentStart:
 							// A caret inside the opening delimiter token is moved back to that
 							// token's start.
 							if (!reader.IsAtTokenStart) reader.Offset = token.StartOffset;
@@ -81,12 +81,12 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 						case XmlTokenId.CommentText:
 							// From comment text or the closing delimiter, walk back to the opening
 							// delimiter token.
-							reader.GoToPreviousTokenWithId(XmlTokenId.Comment);
+							reader.GoToPreviousTokenWithId(XmlTokenId.CommentStart);
 							break;
 					}
 
 					token = reader.Token;
-					if ((token != null) && (token.Id == XmlTokenId.Comment))
+					if ((token != null) && (token.Id == XmlTokenId.CommentStart))
 					{
 						Int32 startIndex = token.StartOffset;
 

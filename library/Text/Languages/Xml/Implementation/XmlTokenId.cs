@@ -36,17 +36,15 @@ namespace QuaneniaSoftware.Text.Languages.Xml.Implementation
 		/// <summary>The closing quote of an attribute value.</summary>
 		public const Int32 AttributeValueEnd = 12014;
 		/// <summary>The name of an end tag, with what follows it up to the "&gt;".</summary>
-		public const Int32 Name = 12015;
+		public const Int32 EndTagName = 12015;
 		/// <summary>The "&lt;/" of an end tag.</summary>
 		public const Int32 EndTagStart = 12016;
 		/// <summary>The "&gt;" of an end tag.</summary>
-		public const Int32 TagEnd = 12017;
+		public const Int32 EndTagEnd = 12017;
 		/// <summary>The text of a comment.</summary>
 		public const Int32 CommentText = 12018;
 		/// <summary>The "&lt;!--" that starts a comment.</summary>
-		public const Int32 Comment = 12019;
-		/// <summary>The same as <see cref="Comment"/>.</summary>
-		public const Int32 CommentStart = Comment;
+		public const Int32 CommentStart = 12019;
 		/// <summary>The "--&gt;" that ends a comment.</summary>
 		public const Int32 CommentEnd = 12020;
 		/// <summary>The text of a processing instruction.</summary>
